@@ -1,0 +1,78 @@
+using System.Collections.ObjectModel;
+using SimData.Models;
+using System.Linq;
+
+namespace SimData.ViewModels
+{
+    /// <summary>
+    /// Holds the resource list for binding and caches it for lookups by id.
+    /// </summary>
+    public class FenvanorResourceViewModels : ViewModelBase
+    {
+        private ObservableCollection<FenvanorResourceViewModel> fenvanorResources;
+        public ObservableCollection<FenvanorResourceViewModel> FenvanorResources
+        {
+            get { return fenvanorResources; }
+            set { fenvanorResources = value; RaisePropertyChanged("FenvanorResources"); }
+        }
+
+        public ObservableCollection<FenvanorResourceViewModel> GetResources()
+        {
+            // Assigns the field directly, so no PropertyChanged is raised for the new collection;
+            // the rows are added to it through the property getter.
+            fenvanorResources = new ObservableCollection<FenvanorResourceViewModel>();
+            var tableQP = App.SimDataDB.Table<FenvanorResource>().OrderBy(c => c.ResourceName);
+
+            foreach (var p in tableQP)
+            {
+                FenvanorResourceViewModel tableqp = new FenvanorResourceViewModel()
+                {
+                    Id = p.ResourceID,
+                    Name = p.ResourceName,
+                    Description = p.Description,
+                };
+                FenvanorResources.Add(tableqp);
+            }
+
+            return FenvanorResources;
+        }
+
+
+
+
+        /// <summary>
+        /// Loads the list only on first use; later database changes are not seen until GetResources
+        /// runs again.
+        /// </summary>
+        public FenvanorResourceViewModel FindResourceWithID(int ResourceIdToFind)
+        {
+            if (fenvanorResources == null)
+            {
+                GetResources();
+            }
+            // Linear scan, so the first match wins if ids repeat.
+            foreach (var p in FenvanorResources)
+            {
+                if (p.Id == ResourceIdToFind)
+                {
+                    return (p);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Deletes each row on its own outside any transaction and always returns an empty string.
+        /// </summary>
+        public string DeleteAllFenvanorResourceModels()
+        {
+            string result = string.Empty;
+            var activities = App.SimDataDB.Table<FenvanorResource>();
+            foreach (var activity in activities)
+            {
+                App.SimDataDB.Delete(activity);
+            }
+            return result;
+        }
+    }
+}

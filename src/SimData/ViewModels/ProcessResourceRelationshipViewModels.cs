@@ -1,0 +1,139 @@
+using System;
+using SimData.ViewModels;
+using SQLite;
+using System.Linq;
+using System.Collections.ObjectModel;
+using SimData.Models;
+
+namespace SimData.ViewModels
+{
+    /// <summary>
+    /// Reads and edits the process-to-resource links; it reuses the object-link row type for its
+    /// exposed collection.
+    /// </summary>
+    public class ProcessResourceRelationshipViewModels : ViewModelBase
+    {
+        #region variables
+        ObservableCollection<ProcessObjectRelationshipViewModel> simcadprocessresourcerelationship;
+        #endregion
+        #region definitions
+        public ObservableCollection<ProcessObjectRelationshipViewModel> FenvanorProcessResourceRelationship
+        {
+            get { return simcadprocessresourcerelationship; }
+            set
+            {
+                simcadprocessresourcerelationship = value;
+            }
+        }
+        #endregion
+        #region methods
+        /// <summary>
+        /// Returns one entry per link row for the process; no links gives an empty collection, and
+        /// each entry is whatever FindResourceWithID returns for the resource ID.
+        /// </summary>
+        public ObservableCollection<FenvanorResourceViewModel> GetRelatedResources(int ProcessID)
+        {
+            ObservableCollection<FenvanorResourceViewModel> FenvanorResourceViewModels = new ObservableCollection<FenvanorResourceViewModel>();
+            FenvanorResourceViewModels FenvanorResourceViewModels1 = new FenvanorResourceViewModels();
+            var FenvanorResourceViewModel = new FenvanorResourceViewModel();
+            var ste = App.SimDataDB.Table<ProcessResourceRelationship>();
+            foreach (var _step in ste.Where(c => c.ProcessID == ProcessID))
+            {
+                FenvanorResourceViewModel = FenvanorResourceViewModels1.FindResourceWithID(_step.ResourceID);
+                FenvanorResourceViewModels.Add(FenvanorResourceViewModel);
+            }
+            return FenvanorResourceViewModels;
+        }
+        /// <summary>
+        /// Returns "Success" on insert; any exception is swallowed and reported as "Object Saved".
+        /// The save flag is set even if the insert throws.
+        /// </summary>
+        public string AddRelatedResource(int MyProcessID, int MyResourceID)
+        {
+            App.bDataNeedsToBeSaved = true;
+            string result = string.Empty;
+            try
+            {
+                App.SimDataDB.Insert(new ProcessResourceRelationship
+                {
+                    ProcessID = MyProcessID,
+                    ResourceID = MyResourceID
+                });
+                result = "Success";
+            }
+            catch
+            {
+                result = "Object Saved";
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The objid parameter is matched against ResourceID. Only the first matching link is
+        /// deleted; an empty string means nothing was removed.
+        /// </summary>
+        public string DeleteRelationship(int objid, int procid)
+        {
+            App.bDataNeedsToBeSaved = true;
+            string result = string.Empty;
+            // Null when no link matches, and that null is handed to Delete.
+            var existingObject = App.SimDataDB.Table<ProcessResourceRelationship>().Where(c => c.ResourceID == objid && c.ProcessID == procid).FirstOrDefault();
+            App.SimDataDB.RunInTransaction(() =>
+            {
+                if (App.SimDataDB.Delete(existingObject) > 0)
+                {
+                    result = "Success";
+                }
+            });
+            return result;
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// One process-to-resource link row; setters skip equal values and raise no notification.
+    /// </summary>
+    public class ProcessResourceRelationshipViewModel:ViewModelBase
+    {
+        #region variables
+        int processid, resourceid, relationshipid;
+
+        #endregion
+        #region definitions
+        public int ProcessID
+        {
+            get { return processid; }
+            set
+            {
+                if (processid == value)
+                    return;
+                processid = value;
+            }
+        }
+        public int ResourceID
+        {
+            get { return resourceid; }
+            set
+            {
+                if (resourceid == value)
+                    return;
+                resourceid = value;
+            }
+        }
+        public int RelationshipID
+        {
+            get { return relationshipid; }
+            set
+            {
+                if (relationshipid == value)
+                    return;
+                relationshipid = value;
+            }
+        }
+        #endregion
+    }
+
+
+
+}
