@@ -5,6 +5,7 @@ using SimData;
 using SQLite;
 using System.Linq;
 using SimService;
+using SimData.Models;
 using Xamarin.Forms;
 
 namespace SimData.ViewModels
@@ -14,73 +15,72 @@ namespace SimData.ViewModels
 	/// This class will contain the list of FenvanorResourceViewModel objects.  It's purpose is to perform database operations
 	/// which deal with the list of resources which exist in the database, such as retreiving and deleting all objects.
 	/// </summary>
-	public class FenvanorResourceViewModels
-	{
+	public class FenvanorResourceViewModels : ViewModelBase
+    {
+        private ObservableCollection<FenvanorResourceViewModel> fenvanorResources;
+        public ObservableCollection<FenvanorResourceViewModel> FenvanorResources
+        {
+            get { return fenvanorResources; }
+            set { fenvanorResources = value; RaisePropertyChanged("FenvanorResources"); }
+        }
 
-		/// <summary>
-		/// The data access object will be the factory for creating the SQLite database at the specified directory,
-		/// and provide the methods for saving, retrieving, updating, and deleting
-		/// FenvanorResourceViewModel obects to and from the database.
-		/// </summary>
-		public ResourceModelDataAccess daos;
+        public ObservableCollection<FenvanorResourceViewModel> GetResources()
+        {
+            // Assigns the field directly, so no PropertyChanged is raised for the new collection;
+            // the rows are added to it through the property getter.
+            fenvanorResources = new ObservableCollection<FenvanorResourceViewModel>();
+            var tableQP = App.SimDataDB.Table<FenvanorResource>().OrderBy(c => c.ResourceName);
 
-		/// <summary>
-		/// Holds the list from the last GetResources call. Each call replaces it rather than adding
-		/// to it.
-		/// </summary>
-		public ObservableCollection<FenvanorResourceViewModel> ResourcesList;
+            foreach (var p in tableQP)
+            {
+                FenvanorResourceViewModel tableqp = new FenvanorResourceViewModel()
+                {
+                    Id = p.ResourceID,
+                    Name = p.ResourceName,
+                    Description = p.Description,
+                };
+                FenvanorResources.Add(tableqp);
+            }
 
-		/// <summary>
-		/// When a FenvanorResourceViewModels object is created, the data access object will be created.
-		/// The purpose of this is to create the SQLite database at the specified directory.
-		/// </summary>
-		public FenvanorResourceViewModels()
-		{
-			// Windows Phone keeps the database in a "simdb" folder under the app's local folder.
-			// Other platforms use the projects folder under MyDocuments.
-			if (Device.OS == TargetPlatform.WinPhone)
-			{
-				string docFolder = Path.Combine(Windows.Storage.ApplicationData.Current.LocalFolder.Path, "simdb");
+            return FenvanorResources;
+        }
 
-				// The folder has to exist before a database file can be created inside it.
-				if (!Directory.Exists(docFolder))
-				{
-					Directory.CreateDirectory(docFolder);
-				}
 
-				string docPath = Path.Combine(docFolder, GlobalSettings.ResourceFileNameVM);
 
-				daos = new ResourceModelDataAccess(docPath);
 
-			}
-			else
-			{
-				string docFolder = Path.Combine(
-					Environment.GetFolderPath(
-						Environment.SpecialFolder.MyDocuments),
-					GlobalSettings.ProjectsFolderName);
+        /// <summary>
+        /// Loads the list only on first use; later database changes are not seen until GetResources
+        /// runs again.
+        /// </summary>
+        public FenvanorResourceViewModel FindResourceWithID(int ResourceIdToFind)
+        {
+            if (fenvanorResources == null)
+            {
+                GetResources();
+            }
+            // Linear scan, so the first match wins if ids repeat.
+            foreach (var p in FenvanorResources)
+            {
+                if (p.Id == ResourceIdToFind)
+                {
+                    return (p);
+                }
+            }
+            return null;
+        }
 
-				if (!Directory.Exists(docFolder))
-				{
-					Directory.CreateDirectory(docFolder);
-				}
-
-				string docPath = Path.Combine(docFolder, GlobalSettings.ResourceFileNameVM);
-
-				daos = new ResourceModelDataAccess(docPath);
-			}
-
-		}
-
-		/// <summary>
-		/// Retrieves objects from the database and adds them to a list
-		/// </summary>
-		/// <returns></returns>
-		public ObservableCollection<FenvanorResourceViewModel> GetResources()
-		{
-			// Reloads from the database on every call, so callers that call it twice query twice.
-			ResourcesList = daos.GetResources();
-			return ResourcesList;
-		}
-	}
+        /// <summary>
+        /// Deletes each row on its own outside any transaction and always returns an empty string.
+        /// </summary>
+        public string DeleteAllFenvanorResourceModels()
+        {
+            string result = string.Empty;
+            var activities = App.SimDataDB.Table<FenvanorResource>();
+            foreach (var activity in activities)
+            {
+                App.SimDataDB.Delete(activity);
+            }
+            return result;
+        }
+    }
 }
