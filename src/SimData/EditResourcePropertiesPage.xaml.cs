@@ -73,8 +73,9 @@ namespace SimData
 			MyFenvanorResource.Description = ResourceDescriptionPanel.Text;
 
 			FenvanorResourceViewModels resources = new FenvanorResourceViewModels();
-			// Any stored resource with the same name stops the save.
-			if (resources.GetResources() != null && resources.GetResources().Any(obj => obj.Name == MyFenvanorResource.Name))
+			// Only another resource with the same name stops the save, because a matching Id is the
+			// resource being edited.
+			if (resources.GetResources() != null && resources.GetResources().Any(obj => obj.Name == MyFenvanorResource.Name && obj.Id != MyFenvanorResource.Id))
 			{
 				await DisplayAlert("Save Resource", MyFenvanorResource.Name + " already exists", "Ok");
 				return;

@@ -1,0 +1,121 @@
+using System.Linq;
+using SimData.Models;
+using SimData.ViewModels;
+using Xamarin.Forms;
+using Xunit;
+
+namespace SimData.Tests
+{
+    public class ObjectsAndResourcesTests : AppTest
+    {
+        void Add(string kind, string name, string description)
+        {
+            Click("Add" + kind);
+            Type(kind + "NamePanel", name);
+            Type(kind + "DescriptionPanel", description);
+            TapImage("save.png");
+        }
+
+        [Fact]
+        public void AddedObjectsShowAsTilesInNameOrder()
+        {
+            TapText("Manage Objects");
+
+            Add("Object", "Pallet", "Wooden pallet");
+            Assert.Equal("Pallet has been added", Host.Answer(true));
+            Assert.IsType<ManageObjectsPage>(Page);
+            Add("Object", "Crate", "Plastic crate");
+            Assert.Equal("Crate has been added", Host.Answer(true));
+
+            Assert.Equal(new[] { new[] { "Crate", "2", "Plastic crate" }, new[] { "Pallet", "1", "Wooden pallet" } }, Tiles("objectGrid"));
+        }
+
+        [Theory]
+        [InlineData("Object", "", "The object needs a name")]
+        [InlineData("Object", "   ", "The object needs a name")]
+        [InlineData("Object", "Pallet", "Pallet already exists")]
+        [InlineData("Resource", "", "The resource needs a name")]
+        [InlineData("Resource", "Pallet", "Pallet already exists")]
+        public void AMissingOrTakenNameSavesNothing(string kind, string name, string message)
+        {
+            TapText("Manage " + kind + "s");
+            Add(kind, "Pallet", "first");
+            Host.Answer(true);
+
+            Add(kind, name, "second");
+
+            Assert.Equal(message, Host.Answer(true));
+            Assert.Equal(kind == "Object" ? 1 : 0, Rows<FenvanorObject>().Count);
+            Assert.Equal(kind == "Object" ? 0 : 1, Rows<FenvanorResource>().Count);
+        }
+
+        [Theory]
+        [InlineData("Object", "objectGrid")]
+        [InlineData("Resource", "resourceGrid")]
+        public void EditingChangesTheDescriptionUnderTheSameName(string kind, string grid)
+        {
+            TapText("Manage " + kind + "s");
+            Add(kind, "Forklift", "Yellow");
+            Host.Answer(true);
+
+            TapText("Forklift");
+            Assert.Equal("Forklift", View<Editor>(kind + "NamePanel").Text);
+            Assert.Equal("Yellow", View<Editor>(kind + "DescriptionPanel").Text);
+            Type(kind + "DescriptionPanel", "Red");
+            TapImage("save.png");
+
+            Assert.Equal("Forklift has been updated", Host.Answer(true));
+            Assert.Equal("Red", Tiles(grid).Single()[2]);
+            Assert.Equal("Red", kind == "Object" ? Rows<FenvanorObject>().Single().Description : Rows<FenvanorResource>().Single().Description);
+        }
+
+        [Theory]
+        [InlineData("Object")]
+        [InlineData("Resource")]
+        public void DeleteAsksAndOnlyYesDeletes(string kind)
+        {
+            TapText("Manage " + kind + "s");
+            Add(kind, "Operator", "Day shift");
+            Host.Answer(true);
+            TapText("Operator");
+
+            TapImage("delete.png");
+            Host.Answer(false);
+            Assert.IsNotType<MainPage>(Page);
+            TapImage("delete.png");
+            Host.Answer(true);
+
+            Assert.Equal("Operator has been deleted", Host.Answer(true));
+            Assert.Empty(Tiles(kind == "Object" ? "objectGrid" : "resourceGrid"));
+            Assert.Empty(Rows<FenvanorObject>());
+            Assert.Empty(Rows<FenvanorResource>());
+        }
+
+        [Fact]
+        public void ResourceDeleteIsHiddenOnceDataIsCollected()
+        {
+            TapText("Manage Resources");
+            Add("Resource", "Forklift", "Yellow");
+            Host.Answer(true);
+            new FenvanorCollectedDataViewModel().SaveFenvanorCollectedData(new FenvanorCollectedDataViewModel { ResourceID = 1 });
+
+            TapText("Forklift");
+
+            Assert.False(View<Image>("DeleteSelectedResource").IsVisible);
+        }
+
+        [Theory]
+        [InlineData("Manage Objects")]
+        [InlineData("Manage Resources")]
+        [InlineData("Manage Processes")]
+        [InlineData("Edit Sequences")]
+        public void ReturnOpensTheHomePage(string tile)
+        {
+            TapText(tile);
+
+            Host.Click(Descendants(Page).OfType<Button>().First(button => button.Text == "Return"));
+
+            Assert.IsType<MainPage>(Page);
+        }
+    }
+}
