@@ -106,8 +106,9 @@ namespace SimData
 			MyFenvanorProcess.Description = ProcessDescriptionPanel.Text;
 
 			FenvanorProcessViewModels processes = new FenvanorProcessViewModels();
-			// Any stored process with the same name stops the save.
-			if (processes.GetProcesss() != null && processes.GetProcesss().Any(obj => obj.Name == MyFenvanorProcess.Name))
+			// Only another process with the same name stops the save, because a matching Id is the
+			// process being edited.
+			if (processes.GetProcesss() != null && processes.GetProcesss().Any(obj => obj.Name == MyFenvanorProcess.Name && obj.Id != MyFenvanorProcess.Id))
 			{
 				await DisplayAlert("Save Process", MyFenvanorProcess.Name + " already exists", "Ok");
 				return;

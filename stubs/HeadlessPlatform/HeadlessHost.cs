@@ -79,6 +79,11 @@ namespace HeadlessPlatform
             return alert.Message;
         }
 
+        /// <summary>
+        /// Presses the phone's back button.
+        /// </summary>
+        public void Back() => Run(() => app.MainPage.SendBackButtonPressed());
+
         public void Click(Button button) => Run(button.SendClicked);
 
         /// <summary>

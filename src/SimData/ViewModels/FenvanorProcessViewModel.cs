@@ -168,18 +168,18 @@ namespace SimData.ViewModels
                 }
             });
 
-            // Grid rows are matched on ProcessID; after RemoveAt the loop index still advances, so
-            // a row that directly follows a removed match is not checked.
+            // Grid rows are matched on ProcessID; after RemoveAt the loop index steps back, so the
+            // row that moves into the removed one's place is checked too.
             for (int x = 0; x < MultipleProcessCollectionPage.ProcessesGrid.Count; x++)
             {
                 if (MultipleProcessCollectionPage.ProcessesGrid[x].ProcessID == FenvanorProcessID)
                 {
-                    MultipleProcessCollectionPage.ProcessesGrid.RemoveAt(x);
+                    MultipleProcessCollectionPage.ProcessesGrid.RemoveAt(x--);
                 }
             }
 
             // The second grid is matched on ProcessName rather than id, so every entry with the
-            // same name is removed.
+            // same name is removed; here too the index steps back after each removal.
             for(int x = 0; x < MultipleProcessCollectionPage.ProcessesGridVM.Count; x++)
             {
                 if(MultipleProcessCollectionPage.ProcessesGridVM[x].ProcessName == existingObject.ProcessName)
@@ -193,7 +193,7 @@ namespace SimData.ViewModels
                             item.ListID -= 1;
                         }
                     }
-                    MultipleProcessCollectionPage.ProcessesGridVM.RemoveAt(x);
+                    MultipleProcessCollectionPage.ProcessesGridVM.RemoveAt(x--);
                 }
             }
 
