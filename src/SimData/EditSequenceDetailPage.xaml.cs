@@ -98,8 +98,10 @@ namespace SimData
             }
             Description_Label.Text = "Description: " + MyFenvanorSequence.Description;
 
-            // IndexOf returns -1 when the name is not in the picker, which leaves the picker with
-            // no selection.
+            // The pickers are filled first, so the primary resource and object are selected by
+            // name; IndexOf returns -1 only when the name is not in the picker.
+            initDictionaries();
+
             ResourcePicker.SelectedIndex = primaryres != null ? ResourcePicker.Items.IndexOf(primaryres.Name) : -1;
             ObjectsPicker.SelectedIndex = primaryobj != null ? ObjectsPicker.Items.IndexOf(primaryobj.Name) : -1;
             ProcessPicker.SelectedIndex = 0;
@@ -107,8 +109,6 @@ namespace SimData
             SelectObjectsAndResourcesPerProcess();
 
             initGrid();
-
-            initDictionaries();
         }
 
 
@@ -200,6 +200,8 @@ namespace SimData
 		int j = 0;
 
 		gridTiles = new Dictionary<String, Grid>();
+		// Old tiles are removed first so a rebuild does not stack them.
+		StepTable.Children.Clear();
 
 
 		foreach(var step in ListViewCollection){
