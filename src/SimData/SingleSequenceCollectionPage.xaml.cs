@@ -388,6 +388,7 @@ namespace SimData
                 }
 
                 SetupSequencePickers(objectCollection, resourcecollection);
+                CurrentProcess_Picker.SelectedIndex = CurrentProcess_Picker.Items.IndexOf(currentProcess.Name);
                 // The first item is selected, so any object and resource set for the step by the
                 // caller is replaced by the first related one.
                 CurrentResource_Picker.SelectedIndex = 0;
