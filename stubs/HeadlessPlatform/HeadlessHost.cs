@@ -56,7 +56,6 @@ namespace HeadlessPlatform
                 {
                     navigationPage.Pushed += (sender, e) => Cover(navigationPage.Navigation.NavigationStack.Reverse().Skip(1).FirstOrDefault(), e.Page);
                     navigationPage.Popped += (sender, e) => Cover(e.Page, CurrentPage);
-                    navigationPage.PoppedToRoot += (sender, e) => Cover(((PoppedToRootEventArgs)e).PoppedPages.LastOrDefault(), CurrentPage);
                 }
                 Show(app.MainPage);
                 Show(CurrentPage);
@@ -195,8 +194,6 @@ namespace HeadlessPlatform
         readonly Queue<Action> queue = new Queue<Action>();
 
         public override void Post(SendOrPostCallback callback, object state) => queue.Enqueue(() => callback(state));
-
-        public override void Send(SendOrPostCallback callback, object state) => callback(state);
 
         public void Run(Action action)
         {

@@ -5,6 +5,7 @@ using System.Linq;
 using HeadlessPlatform;
 using Plugin.Permissions;
 using SimData;
+using SimData.ViewModels;
 using Xamarin.Forms;
 using Xunit;
 
@@ -36,6 +37,26 @@ namespace SimData.Tests
         {
             App.SimDataDB.Close();
             Directory.Delete(Home, true);
+        }
+
+        /// <summary>
+        /// Saves objects, resources and processes through their view models; each kind is numbered
+        /// from 1 in the order given.
+        /// </summary>
+        protected static void Define(string[] objects, string[] resources, params string[] processes)
+        {
+            foreach (string name in objects)
+            {
+                new FenvanorObjectViewModel().SaveFenvanorObject(new FenvanorObjectViewModel { Name = name });
+            }
+            foreach (string name in resources)
+            {
+                new FenvanorResourceViewModel().SaveFenvanorResource(new FenvanorResourceViewModel { Name = name });
+            }
+            foreach (string name in processes)
+            {
+                new FenvanorProcessViewModel().SaveFenvanorProcess(new FenvanorProcessViewModel { Name = name });
+            }
         }
 
         protected Page Page => Host.CurrentPage;

@@ -11,10 +11,7 @@ namespace SimData.Tests
     {
         public MultiProcessTests()
         {
-            new FenvanorObjectViewModel().SaveFenvanorObject(new FenvanorObjectViewModel { Name = "Pallet" });
-            new FenvanorResourceViewModel().SaveFenvanorResource(new FenvanorResourceViewModel { Name = "Forklift" });
-            new FenvanorProcessViewModel().SaveFenvanorProcess(new FenvanorProcessViewModel { Name = "Cut" });
-            new FenvanorProcessViewModel().SaveFenvanorProcess(new FenvanorProcessViewModel { Name = "Weld" });
+            Define(new[] { "Pallet" }, new[] { "Forklift" }, "Cut", "Weld");
             new ProcessObjectRelationshipViewModels().AddRelatedObject(1, 1);
             new ProcessResourceRelationshipViewModels().AddRelatedResource(1, 1);
             TapText("Multi Process");

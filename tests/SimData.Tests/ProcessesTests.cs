@@ -70,8 +70,7 @@ namespace SimData.Tests
         [InlineData("Resource")]
         public void RelatingAddsOnceAndRemoves(string kind)
         {
-            new FenvanorObjectViewModel().SaveFenvanorObject(new FenvanorObjectViewModel { Name = "Pallet" });
-            new FenvanorResourceViewModel().SaveFenvanorResource(new FenvanorResourceViewModel { Name = "Pallet" });
+            Define(new[] { "Pallet" }, new[] { "Pallet" });
             TapText("Manage Processes");
             AddProcess("Cut", "Saw to length");
             Host.Answer(true);
@@ -160,9 +159,7 @@ namespace SimData.Tests
         [Fact]
         public void DeletingAProcessRemovesAllItsTimingTiles()
         {
-            var processes = new FenvanorProcessViewModel();
-            processes.SaveFenvanorProcess(new FenvanorProcessViewModel { Name = "Cut" });
-            processes.SaveFenvanorProcess(new FenvanorProcessViewModel { Name = "Weld" });
+            Define(new string[0], new string[0], "Cut", "Weld");
             TapText("Multi Process");
             foreach (string process in new[] { "Weld", "Cut", "Cut" })
             {

@@ -17,13 +17,7 @@ namespace SimData.Tests
 
         public ReportsTests()
         {
-            foreach (string name in new[] { "Pallet", "Crate" })
-            {
-                new FenvanorObjectViewModel().SaveFenvanorObject(new FenvanorObjectViewModel { Name = name });
-            }
-            new FenvanorResourceViewModel().SaveFenvanorResource(new FenvanorResourceViewModel { Name = "Forklift" });
-            new FenvanorProcessViewModel().SaveFenvanorProcess(new FenvanorProcessViewModel { Name = "Cut" });
-            new FenvanorProcessViewModel().SaveFenvanorProcess(new FenvanorProcessViewModel { Name = "Weld" });
+            Define(new[] { "Pallet", "Crate" }, new[] { "Forklift" }, "Cut", "Weld");
             new FenvanorSequenceViewModel().SaveFenvanorSequence(new FenvanorSequenceViewModel { Name = "Line", PrimaryObjectID = 1, PrimaryResourceID = 1 });
             var start = new DateTime(2026, 3, 2, 9, 0, 0);
             // Cut takes 2, 4 and 9 seconds, the 4 in sequence Line; Weld takes 5.

@@ -10,18 +10,7 @@ namespace SimData.Tests
     {
         public SequencesTests()
         {
-            foreach (string name in new[] { "Pallet", "Crate" })
-            {
-                new FenvanorObjectViewModel().SaveFenvanorObject(new FenvanorObjectViewModel { Name = name });
-            }
-            foreach (string name in new[] { "Forklift", "Operator" })
-            {
-                new FenvanorResourceViewModel().SaveFenvanorResource(new FenvanorResourceViewModel { Name = name });
-            }
-            foreach (string name in new[] { "Weld", "Cut" })
-            {
-                new FenvanorProcessViewModel().SaveFenvanorProcess(new FenvanorProcessViewModel { Name = name });
-            }
+            Define(new[] { "Pallet", "Crate" }, new[] { "Forklift", "Operator" }, "Weld", "Cut");
             new ProcessObjectRelationshipViewModels().AddRelatedObject(2, 2);
             new ProcessResourceRelationshipViewModels().AddRelatedResource(2, 2);
             TapText("Edit Sequences");

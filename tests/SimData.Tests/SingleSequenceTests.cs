@@ -13,21 +13,10 @@ namespace SimData.Tests
     {
         public SingleSequenceTests()
         {
-            foreach (string name in new[] { "Pallet", "Crate" })
-            {
-                new FenvanorObjectViewModel().SaveFenvanorObject(new FenvanorObjectViewModel { Name = name });
-            }
-            foreach (string name in new[] { "Forklift", "Operator" })
-            {
-                new FenvanorResourceViewModel().SaveFenvanorResource(new FenvanorResourceViewModel { Name = name });
-            }
+            Define(new[] { "Pallet", "Crate" }, new[] { "Forklift", "Operator" }, "Cut", "Weld", "Paint");
             // Cut on the pallet with the forklift, Weld on the crate by the operator, Paint on the crate
             // with the forklift.
             var steps = new[] { ("Cut", 1, 1), ("Weld", 2, 2), ("Paint", 2, 1) };
-            foreach (var (name, objectId, resourceId) in steps)
-            {
-                new FenvanorProcessViewModel().SaveFenvanorProcess(new FenvanorProcessViewModel { Name = name });
-            }
             new FenvanorSequenceViewModel().SaveFenvanorSequence(new FenvanorSequenceViewModel { Name = "Line", Description = "Assembly line", PrimaryObjectID = 1, PrimaryResourceID = 1 });
             for (int process = 1; process <= 3; process++)
             {
