@@ -134,7 +134,7 @@ namespace HeadlessPlatform
         /// Runs the action on the main thread, then the work it queued there, as a phone's message
         /// loop does.
         /// </summary>
-        public void Run(Action action) => mainThread.Run(action);
+        void Run(Action action) => mainThread.Run(action);
 
         void Cover(Page covered, Page shown)
         {

@@ -79,6 +79,11 @@ namespace SimData.Tests
 
         protected void Click(string name) => Host.Click(View<Button>(name));
 
+        /// <summary>
+        /// Clicks the button that shows this text, for buttons that have no name.
+        /// </summary>
+        protected void ClickText(string text) => Host.Click(Descendants(Page).OfType<Button>().First(button => button.Text == text));
+
         protected void Type(string name, string text) => Host.Type(View<InputView>(name), text);
 
         protected void Pick(string name, string item) => Host.Pick(View<Picker>(name), item);

@@ -113,7 +113,7 @@ namespace SimData.Tests
         {
             TapText(tile);
 
-            Host.Click(Descendants(Page).OfType<Button>().First(button => button.Text == "Return"));
+            ClickText("Return");
 
             Assert.IsType<MainPage>(Page);
         }

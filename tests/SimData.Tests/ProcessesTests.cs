@@ -118,9 +118,8 @@ namespace SimData.Tests
             Host.Answer(true);
             AddProcess("Weld", "Join");
             Host.Answer(true);
-            Button delete = Descendants(Page).OfType<Button>().First(button => button.Text == "Delete");
 
-            Host.Click(delete);
+            ClickText("Delete");
             Assert.Equal(Color.Yellow, View<Grid>("processGrid").Children[0].BackgroundColor);
             Assert.Equal("", View<Button>("AddProcess").Text);
             Click("AddProcess");
@@ -146,10 +145,9 @@ namespace SimData.Tests
             TapText("Manage Processes");
             AddProcess("Cut", "Saw to length");
             Host.Answer(true);
-            Button delete = Descendants(Page).OfType<Button>().First(button => button.Text == "Delete");
 
-            Host.Click(delete);
-            Host.Click(delete);
+            ClickText("Delete");
+            ClickText("Delete");
 
             Assert.Equal(Color.Blue, View<Grid>("processGrid").Children[0].BackgroundColor);
             TapText("Cut");
@@ -168,7 +166,7 @@ namespace SimData.Tests
             }
             Host.Back();
             TapText("Manage Processes");
-            Host.Click(Descendants(Page).OfType<Button>().First(button => button.Text == "Delete"));
+            ClickText("Delete");
             TapText("Cut");
             Host.Answer(true);
             Host.Answer(true);

@@ -34,7 +34,7 @@ namespace SimData.Tests
         string[] Report() => ((IEnumerable)((ListView)View<ScrollView>("reportsScrollView").Content).ItemsSource).Cast<SequenceStepListViewModel>()
             .Select(row => string.Join(" ", row.ProcessName, row.ObjectName, row.ResourceName, row.SequenceName, row.duration)).ToArray();
 
-        void Generate() => Host.Click(Descendants(Page).OfType<Button>().First(button => button.Text == "Generate"));
+        void Generate() => ClickText("Generate");
 
         [Fact]
         public void AReportListsTheMatchingRowsAndTheirFigures()
@@ -79,7 +79,7 @@ namespace SimData.Tests
 
             Click("ExportCSV");
             Host.Type(Descendants(Page).OfType<Entry>().Single(), "week1");
-            Host.Click(Descendants(Page).OfType<Button>().First(button => button.Text == "Save"));
+            ClickText("Save");
 
             Assert.Equal("File saved in SimData/week1", Host.Answer(true));
             string[] lines = File.ReadAllLines(csvFile);
@@ -101,7 +101,7 @@ namespace SimData.Tests
             Click("ExportCSV");
             if (button != null)
             {
-                Host.Click(Descendants(Page).OfType<Button>().First(b => b.Text == button));
+                ClickText(button);
             }
 
             Assert.IsType<ViewReportsPage>(Page);

@@ -23,7 +23,7 @@ namespace SimData.Tests
             Type("SequenceDescriptionPanel", "Assembly line");
             Pick("ObjectsPicker", "Pallet");
             Pick("ResourcesPicker", "Forklift");
-            Host.Click(Descendants(Page).OfType<Button>().First(button => button.Text == "Save"));
+            ClickText("Save");
             Host.Answer(true);
         }
 
@@ -55,7 +55,7 @@ namespace SimData.Tests
         {
             Click("AddSequence");
             Type("SequenceNamePanel", "Line");
-            Host.Click(Descendants(Page).OfType<Button>().First(button => button.Text == "Save"));
+            ClickText("Save");
 
             Assert.Equal("Sequence not saved because the definition is incomplete", Host.Answer(true));
             Assert.Equal("Save Unsuccessful", Host.Alerts.Last().Title);
@@ -74,7 +74,7 @@ namespace SimData.Tests
             Type("SequenceNamePanel", "Line 2");
             Pick("ObjectsPicker", "Crate");
             Pick("ResourcesPicker", "Operator");
-            Host.Click(Descendants(Page).OfType<Button>().First(button => button.Text == "Save"));
+            ClickText("Save");
             Host.Answer(true);
 
             FenvanorSequence row = Rows<FenvanorSequence>().Single();
