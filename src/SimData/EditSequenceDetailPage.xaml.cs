@@ -317,6 +317,7 @@ namespace SimData
 		if(stepTableClickedItem != null){
 			int deletionid = stepTableClickedItem.itemID;
 		    sequencestep.DeleteFenvanorSequenceStep(deletionid);
+		    stepTableClickedItem = null;
 		}
 
             RefreshList();

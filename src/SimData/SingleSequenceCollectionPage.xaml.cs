@@ -148,14 +148,13 @@ namespace SimData
                 // IndexOf gives -1 when the name is missing from the picker, which leaves that
                 // picker with no selection.
                 CurrentProcess_Picker.SelectedIndex = CurrentProcess_Picker.Items.IndexOf(ProcessVM.FindProcessWithID(SequenceSteps[0].ProcessID).Name);
+                // Runs after the process picker is set, because it reads that selection to rebuild
+                // the object and resource pickers, replacing the sequence-wide lists set up just
+                // above; the step's own object and resource are selected in them next.
+                SelectObjectsAndResourcesPerProcess();
                 CurrentResource_Picker.SelectedIndex = CurrentResource_Picker.Items.IndexOf(ResourceVM.FindResourceWithID(SequenceSteps[0].PrimaryResourceID).Name);
                 CurrentObject_Picker.SelectedIndex = CurrentObject_Picker.Items.IndexOf(ObjectVM.FindObjectWithID(SequenceSteps[0].PrimaryObjectID).Name);
                 ProcessDescription_Label.Text = "Comments: " + SequenceSteps[0].Description;
-
-                // Runs after the process picker is set, because it reads that selection to rebuild
-                // the object and resource pickers, replacing the sequence-wide lists set up just
-                // above.
-                SelectObjectsAndResourcesPerProcess();
 
                 // Direct the Binding Context to the ListViewCollection        
                 SequenceSteps_ListView.BindingContext = null;
@@ -305,11 +304,10 @@ namespace SimData
                 // SequenceSteps and ListViewCollection are filled in the same loop, so the same
                 // index picks the same step in both.
                 CurrentProcess_Picker.SelectedIndex = CurrentProcess_Picker.Items.IndexOf(ProcessVM.FindProcessWithID(SequenceSteps[currentstep].ProcessID).Name);
+                SelectObjectsAndResourcesPerProcess();
                 CurrentResource_Picker.SelectedIndex = CurrentResource_Picker.Items.IndexOf(ResourceVM.FindResourceWithID(SequenceSteps[currentstep].PrimaryResourceID).Name);
                 CurrentObject_Picker.SelectedIndex = CurrentObject_Picker.Items.IndexOf(ObjectVM.FindObjectWithID(SequenceSteps[currentstep].PrimaryObjectID).Name);
                 ProcessDescription_Label.Text = "Comments: " + SequenceSteps[currentstep].Description;
-
-                SelectObjectsAndResourcesPerProcess();
             }
             else
             {
@@ -389,8 +387,8 @@ namespace SimData
 
                 SetupSequencePickers(objectCollection, resourcecollection);
                 CurrentProcess_Picker.SelectedIndex = CurrentProcess_Picker.Items.IndexOf(currentProcess.Name);
-                // The first item is selected, so any object and resource set for the step by the
-                // caller is replaced by the first related one.
+                // The first item is selected; callers timing a step select the step's own object
+                // and resource afterwards.
                 CurrentResource_Picker.SelectedIndex = 0;
                 CurrentObject_Picker.SelectedIndex = 0;                
             }

@@ -145,6 +145,7 @@ namespace SimData.Tests
             Assert.Equal(2, Rows<FenvanorSequenceStep>().Count);
             TapText("Cut");
             TapImage("delete.png");
+            TapImage("delete.png");
 
             Assert.Equal(1, Rows<FenvanorSequenceStep>().Single().ProcessID);
             Assert.Equal(new[] { new[] { "Weld", "Crate", "Forklift" } }, Tiles("StepTable"));

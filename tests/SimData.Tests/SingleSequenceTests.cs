@@ -15,14 +15,15 @@ namespace SimData.Tests
         {
             Define(new[] { "Pallet", "Crate" }, new[] { "Forklift", "Operator" }, "Cut", "Weld", "Paint");
             // Cut on the pallet with the forklift, Weld on the crate by the operator, Paint on the crate
-            // with the forklift.
+            // with the forklift. Only Paint has related ones; Cut and Weld offer every object and
+            // resource, sorted by name, so Cut's object and Weld's resource come second.
             var steps = new[] { ("Cut", 1, 1), ("Weld", 2, 2), ("Paint", 2, 1) };
             new FenvanorSequenceViewModel().SaveFenvanorSequence(new FenvanorSequenceViewModel { Name = "Line", Description = "Assembly line", PrimaryObjectID = 1, PrimaryResourceID = 1 });
+            new ProcessObjectRelationshipViewModels().AddRelatedObject(3, 2);
+            new ProcessResourceRelationshipViewModels().AddRelatedResource(3, 1);
             for (int process = 1; process <= 3; process++)
             {
                 var (name, objectId, resourceId) = steps[process - 1];
-                new ProcessObjectRelationshipViewModels().AddRelatedObject(process, objectId);
-                new ProcessResourceRelationshipViewModels().AddRelatedResource(process, resourceId);
                 new FenvanorSequenceStepViewModel().SaveFenvanorSequenceStep(new FenvanorSequenceStepViewModel
                     { SequenceID = 1, ProcessID = process, PrimaryObjectID = objectId, PrimaryResourceID = resourceId, Description = name + " step" });
             }
@@ -41,8 +42,9 @@ namespace SimData.Tests
                 new[] { "PrimaryProcess_Label", "PrimaryResource_Label", "SequenceDescription_Label", "CurrentProcess_Label", "CurrentObject_Label", "CurrentResource_Label" }.Select(Text));
             Assert.Equal(new[] { "Cut", "Weld", "Paint" }, View<Picker>("CurrentProcess_Picker").Items);
             Assert.Equal("Cut", View<Picker>("CurrentProcess_Picker").SelectedItem);
-            Assert.Equal(new[] { "Pallet" }, View<Picker>("CurrentObject_Picker").Items);
-            Assert.Equal(new[] { "Forklift" }, View<Picker>("CurrentResource_Picker").Items);
+            Assert.Equal(new[] { "Crate", "Pallet" }, View<Picker>("CurrentObject_Picker").Items);
+            Assert.Equal(new[] { "Forklift", "Operator" }, View<Picker>("CurrentResource_Picker").Items);
+            Assert.Equal(("Pallet", "Forklift"), (View<Picker>("CurrentObject_Picker").SelectedItem, View<Picker>("CurrentResource_Picker").SelectedItem));
             Assert.True(new[] { "Start_Button", "Stop_Button", "AddToSequence_Button" }.All(button => View<Button>(button).IsEnabled));
             Assert.Equal(new[] { "Cut", "Weld", "Paint" }, ListRows().Select(row => row.ProcessName));
         }
@@ -101,7 +103,7 @@ namespace SimData.Tests
 
             Assert.All(new[] { "CurrentProcess_Label", "CurrentObject_Label", "CurrentResource_Label" }, label => Assert.EndsWith("End of Sequence", Text(label)));
             Assert.All(new[] { "Start_Button", "Stop_Button", "AddToSequence_Button" }, button => Assert.False(View<Button>(button).IsEnabled));
-            Assert.Equal(new[] { 1, 2, 3 }, Rows<FenvanorCollectedData>().Select(row => row.ProcessID));
+            Assert.Equal(new[] { (1, 1, 1), (2, 2, 2), (3, 2, 1) }, Rows<FenvanorCollectedData>().Select(row => (row.ProcessID, row.ObjectID, row.ResourceID)));
         }
     }
 }
