@@ -228,9 +228,9 @@ namespace SimData.ViewModels
             }
             catch
             {
-                // Any failure, including on update, is reported as "Object Saved"; only "Success"
+                // Any failure, including on update, is reported as "Data not saved"; only "Success"
                 // means the write happened.
-                result = "Object Saved";            }
+                result = "Data not saved";            }
             return result;
         }
 
@@ -285,9 +285,7 @@ namespace SimData.ViewModels
             set
             {
                 fenvanorCollectedDatas = value;
-                // The raised name differs from the property name FenvanorCollectedDatas, so bindings
-                // to that property are not notified by this call.
-                RaisePropertyChanged("FenvanorCollectedData");
+                RaisePropertyChanged("FenvanorCollectedDatas");
             }
         }
         #endregion

@@ -180,7 +180,7 @@ namespace SimData.ViewModels
             catch
             {
                 // Any exception ends here and the text returned differs from "Success".
-                result = "Object Saved";
+                result = "Sequence not saved";
             }
 
             return result;

@@ -91,8 +91,8 @@ namespace SimData.ViewModels
             return FenvanorObjectViewModels;
         }
         /// <summary>
-        /// Returns "Success" on insert; any exception is swallowed and reported as "Object Saved",
-        /// so callers cannot tell a failure by comparing against anything other than "Success".
+        /// Returns "Success" on insert; any exception is swallowed and reported as "Relationship not
+        /// saved".
         /// </summary>
         public string AddRelatedObject(int MyProcessID, int MyObjectID)
         {
@@ -110,7 +110,7 @@ namespace SimData.ViewModels
             }
             catch
             {
-                result = "Object Saved";
+                result = "Relationship not saved";
             }
             return result;
         }
@@ -123,12 +123,11 @@ namespace SimData.ViewModels
         {
             App.bDataNeedsToBeSaved = true;
             string result = string.Empty;
-            // FirstOrDefault gives null when no link exists, and that null is then passed to
-            // Delete.
+            // FirstOrDefault gives null when no link exists; then nothing is deleted.
             var existingObject =  App.SimDataDB.Table<ProcessObjectRelationship>().Where(c => c.ObjectID == objid && c.ProcessID == procid).FirstOrDefault();
             App.SimDataDB.RunInTransaction(() =>
             {
-                if (App.SimDataDB.Delete(existingObject) > 0)
+                if (existingObject != null && App.SimDataDB.Delete(existingObject) > 0)
                 {
                     result = "Success";
                 }

@@ -45,8 +45,8 @@ namespace SimData.ViewModels
             return FenvanorResourceViewModels;
         }
         /// <summary>
-        /// Returns "Success" on insert; any exception is swallowed and reported as "Object Saved".
-        /// The save flag is set even if the insert throws.
+        /// Returns "Success" on insert; any exception is swallowed and reported as "Relationship not
+        /// saved". The save flag is set even if the insert throws.
         /// </summary>
         public string AddRelatedResource(int MyProcessID, int MyResourceID)
         {
@@ -63,7 +63,7 @@ namespace SimData.ViewModels
             }
             catch
             {
-                result = "Object Saved";
+                result = "Relationship not saved";
             }
             return result;
         }
@@ -76,11 +76,11 @@ namespace SimData.ViewModels
         {
             App.bDataNeedsToBeSaved = true;
             string result = string.Empty;
-            // Null when no link matches, and that null is handed to Delete.
+            // Null when no link matches; then nothing is deleted.
             var existingObject = App.SimDataDB.Table<ProcessResourceRelationship>().Where(c => c.ResourceID == objid && c.ProcessID == procid).FirstOrDefault();
             App.SimDataDB.RunInTransaction(() =>
             {
-                if (App.SimDataDB.Delete(existingObject) > 0)
+                if (existingObject != null && App.SimDataDB.Delete(existingObject) > 0)
                 {
                     result = "Success";
                 }
