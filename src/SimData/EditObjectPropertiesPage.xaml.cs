@@ -16,6 +16,7 @@ namespace SimData
         public EditObjectPropertiesPage()
         {
             InitializeComponent();
+            MyFenvanorObject = new FenvanorObjectViewModel();
             DeleteSelectedObject.IsVisible = false;
         }
         public EditObjectPropertiesPage(object fenvanorObject)
@@ -112,12 +113,15 @@ namespace SimData
                 "Delete" + MyFenvanorObject.Name, "Yes", "No");
             if (deleteObject == true)
             {
-                // Runs only after the user confirms. Grid data and object-process relationships
-                // are cleared before the object itself is deleted.
+                // Runs only after the user confirms. Grid data and this object's relationships to
+                // each process are cleared before the object itself is deleted.
                 MultipleProcessCollectionPage mpcp = new MultipleProcessCollectionPage();
                 mpcp.ClearAllGridData();
                 FenvanorProcessViewModels simprocessVM = new FenvanorProcessViewModels();
-                simprocessVM.DeleteAllObjProcessRelationships();
+                foreach (FenvanorProcessViewModel process in simprocessVM.GetProcesss())
+                {
+                    objrelVM.DeleteRelationship(MyFenvanorObject.Id, process.Id);
+                }
                 var results = MyFenvanorObject.DeleteFenvanorObject(MyFenvanorObject.Id);
 
                 // Only the exact result "Success" closes the page. Anything else keeps it open.

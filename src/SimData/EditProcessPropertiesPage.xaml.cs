@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using SimData.Models;
 using SimData.ViewModels;
 using Xamarin.Forms;
 
@@ -342,11 +343,14 @@ namespace SimData
 				}
 				else
 				{
+					// A null entry is a link to an object that no longer exists; that link is deleted.
 					int processId = MyFenvanorProcess.Id;
-					if (RelatedObjects_ListView.SelectedIndex > -1)
+					foreach (ProcessObjectRelationship link in App.SimDataDB.Table<ProcessObjectRelationship>().Where(c => c.ProcessID == processId).ToList())
 					{
-						FenvanorObjectViewModel selected = ObjectsVM.FindObjectWithID(objectIDs[RelatedObject_Picker.Items[RelatedObject_Picker.SelectedIndex]]);
-						objrelVM.DeleteRelationship(selected.Id, processId);
+						if (ObjectsVM.FindObjectWithID(link.ObjectID) == null)
+						{
+							objrelVM.DeleteRelationship(link.ObjectID, processId);
+						}
 					}
 				}
 			}

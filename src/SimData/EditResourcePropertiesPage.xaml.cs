@@ -114,10 +114,13 @@ namespace SimData
 			MultipleProcessCollectionPage collectionPage = new MultipleProcessCollectionPage();
 			collectionPage.ClearAllGridData();
 
-			// DeleteAllResProcessRelationships runs before the resource delete, and its effect
-			// stays even if that delete fails.
+			// This resource's relationship to each process is removed before the resource delete,
+			// and stays removed even if that delete fails.
 			FenvanorProcessViewModels processes = new FenvanorProcessViewModels();
-			processes.DeleteAllResProcessRelationships();
+			foreach (FenvanorProcessViewModel process in processes.GetProcesss())
+			{
+				new ProcessResourceRelationshipViewModels().DeleteRelationship(MyFenvanorResource.Id, process.Id);
+			}
 
 			if (MyFenvanorResource.DeleteFenvanorResource(MyFenvanorResource.Id).Equals("Success"))
 			{

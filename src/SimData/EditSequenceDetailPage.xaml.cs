@@ -63,11 +63,11 @@ namespace SimData
             foreach (FenvanorSequenceStepViewModel o in simcadstepsequence)
             {
                 listviewmodel = new SequenceStepListViewModel();
-                // The Find results are dereferenced directly, so every stored step must refer to
-                // an existing process, resource and object.
-                listviewmodel.ProcessName = (ProcessesVM.FindProcessWithID(o.ProcessID)).Name;
-                listviewmodel.ResourceName = (ResourcesVM.FindResourceWithID(o.PrimaryResourceID)).Name;
-                listviewmodel.ObjectName = (FenvanorObjectsVM.FindObjectWithID(o.PrimaryObjectID)).Name;
+                // A step whose process, resource or object has since been deleted shows no name
+                // for it.
+                listviewmodel.ProcessName = (ProcessesVM.FindProcessWithID(o.ProcessID))?.Name;
+                listviewmodel.ResourceName = (ResourcesVM.FindResourceWithID(o.PrimaryResourceID))?.Name;
+                listviewmodel.ObjectName = (FenvanorObjectsVM.FindObjectWithID(o.PrimaryObjectID))?.Name;
                 listviewmodel.itemID = o.Id;
 
                 ListViewCollection.Add(listviewmodel);
@@ -200,8 +200,10 @@ namespace SimData
 		int j = 0;
 
 		gridTiles = new Dictionary<String, Grid>();
-		// Old tiles are removed first so a rebuild does not stack them.
+		// Old tiles, and the rows added after the first for them, are removed first so a rebuild
+		// does not stack them.
 		StepTable.Children.Clear();
+		while (StepTable.RowDefinitions.Count > 1) StepTable.RowDefinitions.RemoveAt(1);
 
 
 		foreach(var step in ListViewCollection){
@@ -270,13 +272,19 @@ namespace SimData
         public void AddStepButtonTapped(object sender, EventArgs e)
         {
             FenvanorSequenceStepViewModel sequencestep = new FenvanorSequenceStepViewModel();
+            // SelectedIndex is -1 when nothing is chosen, e.g. in an empty picker. A step needs a
+            // process, an object and a resource, so then nothing is saved.
+            if (ProcessPicker.SelectedIndex < 0 || ObjectsPicker.SelectedIndex < 0 || ResourcePicker.SelectedIndex < 0)
+            {
+                return;
+            }
 
             // A fresh collection is built from the database after saving, and the grid is rebuilt
             // from it.
             ListViewCollection = new ObservableCollection<SequenceStepListViewModel>();
 
             sequencestep.SequenceID = MyFenvanorSequence.Id;
-		// SelectedIndex is -1 when nothing is chosen. In that case the ID keeps its default value.
+		// SelectedIndex is -1 when nothing is chosen, which the return above rules out.
 		if(ObjectsPicker.SelectedIndex > -1){
 			sequencestep.PrimaryObjectID = objectDict[ObjectsPicker.Items[ObjectsPicker.SelectedIndex]].Id;
 		}
@@ -296,9 +304,9 @@ namespace SimData
 
 		foreach (FenvanorSequenceStepViewModel o in simcadstepsequence) {
 			listviewmodel = new SequenceStepListViewModel ();
-			listviewmodel.ProcessName = (ProcessesVM.FindProcessWithID (o.ProcessID)).Name;
-			listviewmodel.ResourceName = (ResourcesVM.FindResourceWithID (o.PrimaryResourceID)).Name;
-			listviewmodel.ObjectName = (FenvanorObjectsVM.FindObjectWithID (o.PrimaryObjectID)).Name;
+			listviewmodel.ProcessName = (ProcessesVM.FindProcessWithID (o.ProcessID))?.Name;
+			listviewmodel.ResourceName = (ResourcesVM.FindResourceWithID (o.PrimaryResourceID))?.Name;
+			listviewmodel.ObjectName = (FenvanorObjectsVM.FindObjectWithID (o.PrimaryObjectID))?.Name;
 			listviewmodel.itemID = o.Id;
 			ListViewCollection.Add (listviewmodel);
 
@@ -333,9 +341,9 @@ namespace SimData
             foreach (FenvanorSequenceStepViewModel o in simcadstepsequence)
             {
                 listviewmodel = new SequenceStepListViewModel();
-                listviewmodel.ProcessName = (ProcessesVM.FindProcessWithID(o.ProcessID)).Name;
-                listviewmodel.ResourceName = (ResourcesVM.FindResourceWithID(o.PrimaryResourceID)).Name;
-                listviewmodel.ObjectName = (FenvanorObjectsVM.FindObjectWithID(o.PrimaryObjectID)).Name;
+                listviewmodel.ProcessName = (ProcessesVM.FindProcessWithID(o.ProcessID))?.Name;
+                listviewmodel.ResourceName = (ResourcesVM.FindResourceWithID(o.PrimaryResourceID))?.Name;
+                listviewmodel.ObjectName = (FenvanorObjectsVM.FindObjectWithID(o.PrimaryObjectID))?.Name;
                 listviewmodel.itemID = o.Id;
                 ListViewCollection.Add(listviewmodel);
 

@@ -48,10 +48,10 @@ namespace SimData
                 MyFenvanorSequence = (FenvanorSequenceViewModel)fenvanorObject;
                 SequenceNamePanel.Text = MyFenvanorSequence.Name;
                 SequenceDescriptionPanel.Text = MyFenvanorSequence.Description;
-                // IndexOf gives -1 when the stored resource's name is not among the items, which
-                // leaves the picker with no selection.
-                ResourcesPicker.SelectedIndex = ResourcesPicker.Items.IndexOf(ResourcesVM.FindResourceWithID(MyFenvanorSequence.PrimaryResourceID).Name);
-                ObjectsPicker.SelectedIndex = ObjectsPicker.Items.IndexOf(FenvanorObjectsVM.FindObjectWithID(MyFenvanorSequence.PrimaryObjectID).Name);
+                // IndexOf gives -1 when the stored resource's name is not among the items, or the
+                // resource has since been deleted, which leaves the picker with no selection.
+                ResourcesPicker.SelectedIndex = ResourcesPicker.Items.IndexOf(ResourcesVM.FindResourceWithID(MyFenvanorSequence.PrimaryResourceID)?.Name);
+                ObjectsPicker.SelectedIndex = ObjectsPicker.Items.IndexOf(FenvanorObjectsVM.FindObjectWithID(MyFenvanorSequence.PrimaryObjectID)?.Name);
 
                 FenvanorCollectedDataViewModel myFenvanorCollectedDataVM = new FenvanorCollectedDataViewModel();
                 if (myFenvanorCollectedDataVM.HasCollectedData())

@@ -77,6 +77,14 @@ namespace SimData.Tests
             TapText("Manage " + kind + "s");
             Add(kind, "Operator", "Day shift");
             Host.Answer(true);
+            // Operator is 1 and Crate 2 of its kind; both are related to Cut, Operator to Weld too,
+            // and nothing to Paint.
+            Define(new[] { "Crate" }, new[] { "Crate" }, "Cut", "Weld", "Paint");
+            foreach (var (process, id) in new[] { (1, 1), (1, 2), (2, 1) })
+            {
+                new ProcessObjectRelationshipViewModels().AddRelatedObject(process, id);
+                new ProcessResourceRelationshipViewModels().AddRelatedResource(process, id);
+            }
             TapText("Operator");
 
             TapImage("delete.png");
@@ -86,9 +94,13 @@ namespace SimData.Tests
             Host.Answer(true);
 
             Assert.Equal("Operator has been deleted", Host.Answer(true));
-            Assert.Empty(Tiles(kind == "Object" ? "objectGrid" : "resourceGrid"));
-            Assert.Empty(Rows<FenvanorObject>());
-            Assert.Empty(Rows<FenvanorResource>());
+            Assert.Equal("Crate", Tiles(kind == "Object" ? "objectGrid" : "resourceGrid").Single()[0]);
+            Assert.Equal("Crate", Rows<FenvanorObject>().Single().ObjectName);
+            Assert.Equal("Crate", Rows<FenvanorResource>().Single().ResourceName);
+            var objectLinks = Rows<ProcessObjectRelationship>().Select(link => (link.ProcessID, link.ObjectID));
+            var resourceLinks = Rows<ProcessResourceRelationship>().Select(link => (link.ProcessID, link.ResourceID));
+            Assert.Equal(new[] { (1, 2) }, kind == "Object" ? objectLinks : resourceLinks);
+            Assert.Equal(3, (kind == "Object" ? resourceLinks : objectLinks).Count());
         }
 
         [Fact]

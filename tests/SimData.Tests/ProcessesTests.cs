@@ -71,10 +71,13 @@ namespace SimData.Tests
         public void RelatingAddsOnceAndRemoves(string kind)
         {
             Define(new[] { "Pallet" }, new[] { "Pallet" });
+            // A link of Cut to an object that no longer exists is dropped when Cut is opened.
+            new ProcessObjectRelationshipViewModels().AddRelatedObject(1, 9);
             TapText("Manage Processes");
             AddProcess("Cut", "Saw to length");
             Host.Answer(true);
             TapText("Cut");
+            Assert.Empty(Rows<ProcessObjectRelationship>());
             int Links() => kind == "Object" ? Rows<ProcessObjectRelationship>().Count : Rows<ProcessResourceRelationship>().Count;
 
             Pick("Related" + kind + "_Picker", "Pallet");

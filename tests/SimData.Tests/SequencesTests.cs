@@ -131,6 +131,38 @@ namespace SimData.Tests
             FenvanorSequenceStep step = Rows<FenvanorSequenceStep>().Single();
             Assert.Equal((2, 2, 2), (step.ProcessID, step.PrimaryObjectID, step.PrimaryResourceID));
             Assert.Equal(new[] { new[] { "Cut", "Crate", "Operator" } }, Tiles("StepTable"));
+            for (int added = 2; added <= 7; added++)
+            {
+                TapImage("add.png");
+            }
+            Assert.Equal(2, View<Grid>("StepTable").RowDefinitions.Count);
+        }
+
+        [Fact]
+        public void AStepOfADeletedResourceStillShowsAndNoStepIsAddedWithoutOne()
+        {
+            OpenSteps();
+            TapImage("add.png");
+            Host.Back();
+            Host.Back();
+            Host.Back();
+            TapText("Manage Resources");
+            foreach (string resource in new[] { "Forklift", "Operator" })
+            {
+                TapText(resource);
+                TapImage("delete.png");
+                Host.Answer(true);
+                Host.Answer(true);
+            }
+            Host.Back();
+            TapText("Edit Sequences");
+            TapText("Line");
+            Click("UpdateSequenceButton_Copy");
+
+            Assert.Equal(new[] { new[] { "Cut", "Crate", null } }, Tiles("StepTable"));
+            Assert.Empty(View<Picker>("ResourcePicker").Items);
+            TapImage("add.png");
+            Assert.Single(Rows<FenvanorSequenceStep>());
         }
 
         [Fact]
