@@ -16,7 +16,7 @@ namespace Mobile.Gestures
         public static readonly BindableProperty CommandProperty =
              BindableProperty.Create(propertyName: "Command",
                                      returnType: typeof(ICommand),
-                                     declaringType: typeof(ReleasedGestureRecognizer),
+                                     declaringType: typeof(PressedGestureRecognizer),
                                      defaultValue: default(ICommand));
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace Mobile.Gestures
         public static readonly BindableProperty CommandParameterProperty =
              BindableProperty.Create(propertyName: "CommandParameter",
                                      returnType: typeof(object),
-                                     declaringType: typeof(ReleasedGestureRecognizer),
+                                     declaringType: typeof(PressedGestureRecognizer),
                                      defaultValue: default(object),
                                      defaultBindingMode: BindingMode.TwoWay);
 
