@@ -251,9 +251,8 @@ namespace SimData
         // Returns back to the main page
         public async void ReturnToMainButtonClicked(object sender, EventArgs e)
 		{
-			// This pushes a new MainPage onto the navigation stack rather than returning to an
-			// earlier page.
-			await Navigation.PushAsync(new MainPage());
+			// Returns to the main page at the root of the navigation stack.
+			await Navigation.PopToRootAsync();
 		}
 
 

@@ -46,8 +46,8 @@ namespace SimData
 
 
         /// <summary>
-        /// Rebuilds each picker and its name lookup from the current collections; Dictionary.Add
-        /// throws on a repeated name, including a real item named "&lt;Any&gt;".
+        /// Rebuilds each picker and its name lookup from the current collections; for a repeated
+        /// name, such as a real item named "&lt;Any&gt;", the lookup keeps the last one added.
         /// </summary>
         void initDictionaries()
         {
@@ -55,7 +55,7 @@ namespace SimData
             resourcesDict = new Dictionary<string, FenvanorResourceViewModel>();
             foreach (FenvanorResourceViewModel item in resources)
             {
-                resourcesDict.Add(item.Name, item);
+                resourcesDict[item.Name] = item;
                 ResourcePicker.Items.Add(item.Name);
             }
 
@@ -63,7 +63,7 @@ namespace SimData
             processDict = new Dictionary<string, FenvanorProcessViewModel>();
             foreach (FenvanorProcessViewModel item in processes)
             {
-                processDict.Add(item.Name, item);
+                processDict[item.Name] = item;
                 ProcessPicker.Items.Add(item.Name);
             }
 
@@ -71,7 +71,7 @@ namespace SimData
             objectDict = new Dictionary<string, FenvanorObjectViewModel>();
             foreach (FenvanorObjectViewModel item in simcadobjects)
             {
-                objectDict.Add(item.Name, item);
+                objectDict[item.Name] = item;
                 ObjectPicker.Items.Add(item.Name);
             }
 
@@ -146,9 +146,8 @@ namespace SimData
         {
             int observation = 0;
             string title = "";
-            // Looks up by the picker's displayed name, so this relies on each name being unique
-            // per list; initDictionaries would already have thrown on a duplicate when it called
-            // Add.
+            // Looks up by the picker's displayed name; for a repeated name initDictionaries kept
+            // the last item with it.
             FenvanorProcessViewModel selproc = processDict[ProcessPicker.Items[ProcessPicker.SelectedIndex]];
             FenvanorObjectViewModel selobj = objectDict[ObjectPicker.Items[ObjectPicker.SelectedIndex]];
             FenvanorResourceViewModel selres = resourcesDict[ResourcePicker.Items[ResourcePicker.SelectedIndex]];

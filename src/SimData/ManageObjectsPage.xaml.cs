@@ -39,7 +39,7 @@ namespace SimData
 		}
 		public async void ReturnToMainButtonClicked(object sender, EventArgs e)
         {
-			await Navigation.PushAsync(new MainPage());
+			await Navigation.PopToRootAsync();
 		}
         /// <summary>
         /// Loads a list of all objects
@@ -79,6 +79,8 @@ namespace SimData
             Dictionary<string, Grid> gridDictionary = new Dictionary<string, Grid>();
             // Old tiles are removed first so a reload does not stack duplicates.
             objectGrid.Children.Clear();
+            // Rows added after the page's first three are dropped too, so a rebuild adds only those it needs.
+            while (objectGrid.RowDefinitions.Count > 3) objectGrid.RowDefinitions.RemoveAt(3);
 
             int y = 0;
             int x = 0;

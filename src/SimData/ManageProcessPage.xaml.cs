@@ -69,7 +69,7 @@ namespace SimData
         }
         public async void ReturnToMainButtonClicked(object sender, EventArgs e)
         {
-            await Navigation.PushAsync(new MainPage());
+            await Navigation.PopToRootAsync();
             return;
         }
 
@@ -138,6 +138,8 @@ namespace SimData
         {
             Dictionary<string, Grid> gridDictionary = new Dictionary<string, Grid>();
             processGrid.Children.Clear();
+            // Rows added after the page's first three are dropped too, so a rebuild adds only those it needs.
+            while (processGrid.RowDefinitions.Count > 3) processGrid.RowDefinitions.RemoveAt(3);
 
             int y = 0;
             int x = 0;

@@ -34,7 +34,7 @@ namespace SimData
 		}
 		public async void ReturnToMainButtonClicked(object sender, EventArgs e)
         {
-			await Navigation.PushAsync(new MainPage());
+			await Navigation.PopToRootAsync();
 
 		}
 
@@ -74,6 +74,8 @@ namespace SimData
 			Dictionary<string, Grid> gridDictionary = new Dictionary<string, Grid>();
 			// Existing tiles are cleared first so repeated appearances do not add duplicates.
 			resourceGrid.Children.Clear();
+			// Rows added after the page's first three are dropped too, so a rebuild adds only those it needs.
+			while (resourceGrid.RowDefinitions.Count > 3) resourceGrid.RowDefinitions.RemoveAt(3);
 
 			int y = 0;
 			int x = 0;

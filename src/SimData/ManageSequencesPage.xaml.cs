@@ -38,7 +38,7 @@ namespace SimData
 		}
 		public async void ReturnToMainButtonClicked(object sender, EventArgs e)
         {
-			await Navigation.PushAsync(new MainPage());
+			await Navigation.PopToRootAsync();
 		}
 
 		/// <summary>
@@ -76,6 +76,8 @@ namespace SimData
 		{
 			Dictionary<string, Grid> gridDictionary = new Dictionary<string, Grid>();
 			sequenceGrid.Children.Clear();
+			// Rows added after the page's first three are dropped too, so a rebuild adds only those it needs.
+			while (sequenceGrid.RowDefinitions.Count > 3) sequenceGrid.RowDefinitions.RemoveAt(3);
 
 			int y = 0;
 			int x = 0;

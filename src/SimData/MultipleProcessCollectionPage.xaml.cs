@@ -612,9 +612,9 @@ namespace SimData
 
             set
             {
-                if (_releasedCommand != null)
+                if (_pressedCommand != null)
                 {
-                    _releasedCommand = new Command(parameter => { });
+                    _pressedCommand = new Command(parameter => { });
                 }
             }
         }
@@ -823,6 +823,8 @@ namespace SimData
             // Rebuilds every tile from ProcessesGridVM, so it must run after any change to that
             // list or to delete mode.
             fenvanorProcessGrid.Children.Clear();
+            // Rows added after the page's first three are dropped too, so a rebuild adds only those it needs.
+            while (fenvanorProcessGrid.RowDefinitions.Count > 3) fenvanorProcessGrid.RowDefinitions.RemoveAt(3);
             Dictionary<string, Grid> tiles = new Dictionary<string, Grid>();
             int row = 0;
             int i = 0;
@@ -925,6 +927,7 @@ namespace SimData
             Dictionary<string, Grid> tiles = new Dictionary<string, Grid>();
 
             fenvanorProcessGrid.Children.Clear();
+            while (fenvanorProcessGrid.RowDefinitions.Count > 3) fenvanorProcessGrid.RowDefinitions.RemoveAt(3);
 
             int row = 0;
             int i = 0;

@@ -81,9 +81,9 @@ namespace SimData
         }
 
         /// <summary>
-        /// The dictionaries are keyed by Name. Dictionary.Add throws on a duplicate name, including
-        /// a stored entry named "&lt;Any&gt;". The picker text is the key used later to find the
-        /// selected view model.
+        /// The dictionaries are keyed by Name; for a duplicate name, such as a stored entry named
+        /// "&lt;Any&gt;", the last one added is kept. The picker text is the key used later to find
+        /// the selected view model.
         /// </summary>
         private void initDictionaries()
         {
@@ -91,7 +91,7 @@ namespace SimData
             resourcesDict = new Dictionary<string, FenvanorResourceViewModel>();
             foreach (FenvanorResourceViewModel resource in resources)
             {
-                resourcesDict.Add(resource.Name, resource); //add to dictionary
+                resourcesDict[resource.Name] = resource; //add to dictionary
                 ResourcePicker.Items.Add(resource.Name); //add to picker
             }
 
@@ -99,7 +99,7 @@ namespace SimData
             processDict = new Dictionary<string, FenvanorProcessViewModel>();
             foreach (FenvanorProcessViewModel process in processes)
             {
-                processDict.Add(process.Name, process); //add to dictionary
+                processDict[process.Name] = process; //add to dictionary
                 ProcessPicker.Items.Add(process.Name); //add to picker
             }
 
@@ -107,7 +107,7 @@ namespace SimData
             objectDict = new Dictionary<string, FenvanorObjectViewModel>();
             foreach (FenvanorObjectViewModel obj in simcadobjects)
             {
-                objectDict.Add(obj.Name, obj); //add to dictionary
+                objectDict[obj.Name] = obj; //add to dictionary
                 ObjectPicker.Items.Add(obj.Name); //add to picker
             }
         }
@@ -436,8 +436,13 @@ namespace SimData
                 WidthRequest = 100,
                 BackgroundColor = Color.FromRgb(0.8, 0.8, 0.8)
             };
+            // Only the first tap on Save or Cancel closes the popup and passes its result; another
+            // tap while it closes does nothing.
+            bool answered = false;
             okButton.Clicked += async (s, e) =>
             {
+                if (answered) return;
+                answered = true;
                 // close page
                 var result = txtInput.Text;
                 // The modal is popped before the result is set, so the caller resumes only after
@@ -454,6 +459,8 @@ namespace SimData
             };
             cancelButton.Clicked += async (s, e) =>
             {
+                if (answered) return;
+                answered = true;
                 // close page
                 await navigation.PopModalAsync();
                 // pass empty result
@@ -541,11 +548,18 @@ namespace SimData
             string csvstring= "ObjectName,ProcessName,ResourceName,SequenceName,StartTime,EndTime,Duration,Comments \n";
             foreach (SequenceStepListViewModel data in listviewmodel)
             {
-                // Values are joined with commas without quoting. Each row ends in "\n", and the
-                // duration is written in seconds.
-                csvstring += (data.ObjectName + "," + data.ProcessName + "," + data.ResourceName + "," + data.SequenceName + "," + data.StartTime + "," + data.EndTime + "," + data.duration + "," + data.Description + "\n");
+                // Values are joined with commas, and one holding a comma, quote or line break is
+                // quoted. Each row ends in "\n", and the duration is written in seconds.
+                csvstring += string.Join(",", new object[] { data.ObjectName, data.ProcessName, data.ResourceName, data.SequenceName, data.StartTime, data.EndTime, data.duration, data.Description }.Select(Field)) + "\n";
             }
             return csvstring;
+
+            // The quotes inside a quoted value are doubled.
+            string Field(object value)
+            {
+                string text = Convert.ToString(value);
+                return text.IndexOfAny(new[] { ',', '"', '\n', '\r' }) < 0 ? text : "\"" + text.Replace("\"", "\"\"") + "\"";
+            }
         }
     }
 }

@@ -56,6 +56,7 @@ namespace HeadlessPlatform
                 {
                     navigationPage.Pushed += (sender, e) => Cover(navigationPage.Navigation.NavigationStack.Reverse().Skip(1).FirstOrDefault(), e.Page);
                     navigationPage.Popped += (sender, e) => Cover(e.Page, CurrentPage);
+                    navigationPage.PoppedToRoot += (sender, e) => Cover(((PoppedToRootEventArgs)e).PoppedPages.Last(), CurrentPage);
                 }
                 Show(app.MainPage);
                 Show(CurrentPage);

@@ -128,6 +128,28 @@ namespace SimData.Tests
             ClickText("Return");
 
             Assert.IsType<MainPage>(Page);
+            Assert.Single(Page.Navigation.NavigationStack);
+        }
+
+        [Theory]
+        [InlineData("Manage Objects", "objectGrid")]
+        [InlineData("Manage Resources", "resourceGrid")]
+        [InlineData("Manage Processes", "processGrid")]
+        [InlineData("Edit Sequences", "sequenceGrid")]
+        public void SixteenTilesKeepFourRowsWhenThePageAppearsAgain(string tile, string grid)
+        {
+            string[] names = Enumerable.Range(1, 16).Select(n => "T" + n).ToArray();
+            Define(names, names, names);
+            foreach (string name in names)
+            {
+                new FenvanorSequenceViewModel().SaveFenvanorSequence(new FenvanorSequenceViewModel { Name = name, PrimaryObjectID = 1, PrimaryResourceID = 1 });
+            }
+            TapText(tile);
+
+            TapText("T1");
+            Host.Back();
+
+            Assert.Equal(4, View<Grid>(grid).RowDefinitions.Count);
         }
     }
 }

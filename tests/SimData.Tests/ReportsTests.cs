@@ -24,7 +24,7 @@ namespace SimData.Tests
             foreach (var (process, sequence, seconds) in new[] { (1, 0, 2), (1, 1, 4), (1, 0, 9), (2, 0, 5) })
             {
                 new FenvanorCollectedDataViewModel().SaveFenvanorCollectedData(new FenvanorCollectedDataViewModel
-                    { ProcessID = process, ObjectID = 1, ResourceID = 1, SequenceID = sequence, StartTime = start, EndTime = start.AddSeconds(seconds), Comments = "ok" });
+                    { ProcessID = process, ObjectID = 1, ResourceID = 1, SequenceID = sequence, StartTime = start, EndTime = start.AddSeconds(seconds), Comments = "ok, dry" });
             }
             csvFile = Path.Combine(Home, "Documents", "SimData", "week1.csv");
         }
@@ -79,13 +79,27 @@ namespace SimData.Tests
 
             Click("ExportCSV");
             Host.Type(Descendants(Page).OfType<Entry>().Single(), "week1");
-            ClickText("Save");
+            Button save = Descendants(Page).OfType<Button>().First(button => button.Text == "Save");
+            Host.Click(save);
+            Host.Click(save);
 
             Assert.Equal("File saved in SimData/week1", Host.Answer(true));
             string[] lines = File.ReadAllLines(csvFile);
             Assert.Equal("ObjectName,ProcessName,ResourceName,SequenceName,StartTime,EndTime,Duration,Comments ", lines[0]);
             Assert.StartsWith("Pallet,Weld,Forklift,*,", lines.Single(line => !line.StartsWith("ObjectName")));
-            Assert.EndsWith(",5,ok", lines[1]);
+            Assert.EndsWith(",5,\"ok, dry\"", lines[1]);
+        }
+
+        [Theory]
+        [InlineData("View Reports")]
+        [InlineData("Data Graph")]
+        public void AnObjectNamedLikeThePlaceholderIsListed(string tile)
+        {
+            Define(new[] { "<Any>" }, new string[0]);
+
+            TapText(tile);
+
+            Assert.Equal(2, View<Picker>("ObjectPicker").Items.Count(item => item == "<Any>"));
         }
 
         [Theory]

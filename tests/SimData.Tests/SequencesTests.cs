@@ -191,6 +191,7 @@ namespace SimData.Tests
             Click("ReturnToMain");
 
             Assert.IsType<MainPage>(Page);
+            Assert.Single(Page.Navigation.NavigationStack);
         }
     }
 }
