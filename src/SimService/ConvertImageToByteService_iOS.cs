@@ -23,6 +23,7 @@ namespace SimService
 			{
 				Byte[] imageBytes = new Byte[Convert.ToInt32(imageData.Length)];
 				System.Runtime.InteropServices.Marshal.Copy(imageData.Bytes, imageBytes, 0, Convert.ToInt32(imageData.Length));
+				image.Dispose();
 				return imageBytes;
 			}
 		}
