@@ -100,8 +100,10 @@ namespace SimData
             ListViewCollection = new ObservableCollection<SequenceStepListViewModel>();
 
             //Add inherited sequence processes to drop down lists.
-            PrimaryProcess_Label.Text = "Primary Object: " + ObjectVM.FindObjectWithID(inheritFromSeq.PrimaryObjectID).Name;
-            PrimaryResource_Label.Text = "Primary Resource: " + ResourceVM.FindResourceWithID(inheritFromSeq.PrimaryResourceID).Name;
+            // A process, object or resource deleted since the sequence was defined shows no name and
+            // is not offered in the pickers.
+            PrimaryProcess_Label.Text = "Primary Object: " + ObjectVM.FindObjectWithID(inheritFromSeq.PrimaryObjectID)?.Name;
+            PrimaryResource_Label.Text = "Primary Resource: " + ResourceVM.FindResourceWithID(inheritFromSeq.PrimaryResourceID)?.Name;
             SequenceDescription_Label.Text = "Description: " + inheritFromSeq.Description;
 
             //Add objectname and processname to list to seq steps ListView
@@ -112,23 +114,23 @@ namespace SimData
             {
                 listviewmodel = new SequenceStepListViewModel();
 
-                listviewmodel.ProcessName = ProcessVM.FindProcessWithID(seqstep.ProcessID).Name;
-                listviewmodel.ResourceName = ResourceVM.FindResourceWithID(seqstep.PrimaryResourceID).Name;
-                listviewmodel.ObjectName = ObjectVM.FindObjectWithID(seqstep.PrimaryObjectID).Name;
+                listviewmodel.ProcessName = ProcessVM.FindProcessWithID(seqstep.ProcessID)?.Name;
+                listviewmodel.ResourceName = ResourceVM.FindResourceWithID(seqstep.PrimaryResourceID)?.Name;
+                listviewmodel.ObjectName = ObjectVM.FindObjectWithID(seqstep.PrimaryObjectID)?.Name;
 
                 // Only distinct processes, objects and resources are added, keeping the picker
                 // lists and their name-keyed dictionaries free of repeats.
-                if (!SequenceProcesses.Contains(ProcessVM.FindProcessWithID(seqstep.ProcessID)))
+                if (ProcessVM.FindProcessWithID(seqstep.ProcessID) != null && !SequenceProcesses.Contains(ProcessVM.FindProcessWithID(seqstep.ProcessID)))
                 {
                     SequenceProcesses.Add(ProcessVM.FindProcessWithID(seqstep.ProcessID));
                 }
 
-                if (!SequenceObjects.Contains(ObjectVM.FindObjectWithID(seqstep.PrimaryObjectID)))
+                if (ObjectVM.FindObjectWithID(seqstep.PrimaryObjectID) != null && !SequenceObjects.Contains(ObjectVM.FindObjectWithID(seqstep.PrimaryObjectID)))
                 {
                     SequenceObjects.Add(ObjectVM.FindObjectWithID(seqstep.PrimaryObjectID));
                 }
 
-                if (!SequenceResources.Contains(ResourceVM.FindResourceWithID(seqstep.PrimaryResourceID)))
+                if (ResourceVM.FindResourceWithID(seqstep.PrimaryResourceID) != null && !SequenceResources.Contains(ResourceVM.FindResourceWithID(seqstep.PrimaryResourceID)))
                 {
                     SequenceResources.Add(ResourceVM.FindResourceWithID(seqstep.PrimaryResourceID));
                 }
@@ -147,13 +149,13 @@ namespace SimData
                 SetupSequencePickers(SequenceObjects, SequenceResources);
                 // IndexOf gives -1 when the name is missing from the picker, which leaves that
                 // picker with no selection.
-                CurrentProcess_Picker.SelectedIndex = CurrentProcess_Picker.Items.IndexOf(ProcessVM.FindProcessWithID(SequenceSteps[0].ProcessID).Name);
+                CurrentProcess_Picker.SelectedIndex = CurrentProcess_Picker.Items.IndexOf(ProcessVM.FindProcessWithID(SequenceSteps[0].ProcessID)?.Name);
                 // Runs after the process picker is set, because it reads that selection to rebuild
                 // the object and resource pickers, replacing the sequence-wide lists set up just
                 // above; the step's own object and resource are selected in them next.
                 SelectObjectsAndResourcesPerProcess();
-                CurrentResource_Picker.SelectedIndex = CurrentResource_Picker.Items.IndexOf(ResourceVM.FindResourceWithID(SequenceSteps[0].PrimaryResourceID).Name);
-                CurrentObject_Picker.SelectedIndex = CurrentObject_Picker.Items.IndexOf(ObjectVM.FindObjectWithID(SequenceSteps[0].PrimaryObjectID).Name);
+                CurrentResource_Picker.SelectedIndex = CurrentResource_Picker.Items.IndexOf(ResourceVM.FindResourceWithID(SequenceSteps[0].PrimaryResourceID)?.Name);
+                CurrentObject_Picker.SelectedIndex = CurrentObject_Picker.Items.IndexOf(ObjectVM.FindObjectWithID(SequenceSteps[0].PrimaryObjectID)?.Name);
                 ProcessDescription_Label.Text = "Comments: " + SequenceSteps[0].Description;
 
                 // Direct the Binding Context to the ListViewCollection        
@@ -247,7 +249,8 @@ namespace SimData
             foreach (var step in StepsCompleted)
             {
                 listviewmodel = new SequenceStepListViewModel();
-                string namestr = ProcessVM.FindProcessWithID(step.ProcessID).Name;
+                // A record saved with no process, resource or object shows an empty name for it.
+                string namestr = ProcessVM.FindProcessWithID(step.ProcessID)?.Name ?? string.Empty;
                 // Names longer than 16 characters are cut to their first 15; a name of exactly 16
                 // characters is left whole, so shown names run to 16 characters at most.
                 if(namestr.Length > 16)
@@ -255,13 +258,13 @@ namespace SimData
                     namestr = namestr.Substring(0, 15);
                 }
                 listviewmodel.ProcessName = namestr;
-                namestr = ResourceVM.FindResourceWithID(step.ResourceID).Name;
+                namestr = ResourceVM.FindResourceWithID(step.ResourceID)?.Name ?? string.Empty;
                 if (namestr.Length > 16)
                 {
                     namestr = namestr.Substring(0, 15);
                 }
                 listviewmodel.ResourceName = namestr;
-                namestr = ObjectVM.FindObjectWithID(step.ObjectID).Name;
+                namestr = ObjectVM.FindObjectWithID(step.ObjectID)?.Name ?? string.Empty;
                 if (namestr.Length > 16)
                 {
                     namestr = namestr.Substring(0, 15);
@@ -303,10 +306,10 @@ namespace SimData
                 CurrentProcess_Label.Text = "Current Process: " + ListViewCollection[currentstep].ProcessName;
                 // SequenceSteps and ListViewCollection are filled in the same loop, so the same
                 // index picks the same step in both.
-                CurrentProcess_Picker.SelectedIndex = CurrentProcess_Picker.Items.IndexOf(ProcessVM.FindProcessWithID(SequenceSteps[currentstep].ProcessID).Name);
+                CurrentProcess_Picker.SelectedIndex = CurrentProcess_Picker.Items.IndexOf(ProcessVM.FindProcessWithID(SequenceSteps[currentstep].ProcessID)?.Name);
                 SelectObjectsAndResourcesPerProcess();
-                CurrentResource_Picker.SelectedIndex = CurrentResource_Picker.Items.IndexOf(ResourceVM.FindResourceWithID(SequenceSteps[currentstep].PrimaryResourceID).Name);
-                CurrentObject_Picker.SelectedIndex = CurrentObject_Picker.Items.IndexOf(ObjectVM.FindObjectWithID(SequenceSteps[currentstep].PrimaryObjectID).Name);
+                CurrentResource_Picker.SelectedIndex = CurrentResource_Picker.Items.IndexOf(ResourceVM.FindResourceWithID(SequenceSteps[currentstep].PrimaryResourceID)?.Name);
+                CurrentObject_Picker.SelectedIndex = CurrentObject_Picker.Items.IndexOf(ObjectVM.FindObjectWithID(SequenceSteps[currentstep].PrimaryObjectID)?.Name);
                 ProcessDescription_Label.Text = "Comments: " + SequenceSteps[currentstep].Description;
             }
             else

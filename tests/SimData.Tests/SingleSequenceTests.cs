@@ -105,5 +105,28 @@ namespace SimData.Tests
             Assert.All(new[] { "Start_Button", "Stop_Button", "AddToSequence_Button" }, button => Assert.False(View<Button>(button).IsEnabled));
             Assert.Equal(new[] { (1, 1, 1), (2, 2, 2), (3, 2, 1) }, Rows<FenvanorCollectedData>().Select(row => (row.ProcessID, row.ObjectID, row.ResourceID)));
         }
+
+        [Fact]
+        public void AStepWhoseResourceWasDeletedIsTimedWithoutIt()
+        {
+            Host.Back();
+            TapText("Manage Resources");
+            TapText("Operator");
+            TapImage("delete.png");
+            Host.Answer(true);
+            Host.Answer(true);
+            Host.Back();
+            TapText("Single Sequence");
+            Pick("Sequence_Picker", "Line");
+
+            Assert.Equal(new[] { "Forklift" }, View<Picker>("CurrentResource_Picker").Items);
+            for (int step = 0; step < 3; step++)
+            {
+                Click("AddToSequence_Button");
+            }
+
+            Assert.Equal(new[] { (1, 1, 1), (2, 2, 0), (3, 2, 1) }, Rows<FenvanorCollectedData>().Select(row => (row.ProcessID, row.ObjectID, row.ResourceID)));
+            Assert.Equal(new[] { "Forklift", "", "Forklift" }, ListRows().Select(row => row.ResourceName).Reverse());
+        }
     }
 }
