@@ -117,9 +117,10 @@ namespace SimData
 			// This resource's relationship to each process is removed before the resource delete,
 			// and stays removed even if that delete fails.
 			FenvanorProcessViewModels processes = new FenvanorProcessViewModels();
+			ProcessResourceRelationshipViewModels resrelVM = new ProcessResourceRelationshipViewModels();
 			foreach (FenvanorProcessViewModel process in processes.GetProcesss())
 			{
-				new ProcessResourceRelationshipViewModels().DeleteRelationship(MyFenvanorResource.Id, process.Id);
+				resrelVM.DeleteRelationship(MyFenvanorResource.Id, process.Id);
 			}
 
 			if (MyFenvanorResource.DeleteFenvanorResource(MyFenvanorResource.Id).Equals("Success"))
