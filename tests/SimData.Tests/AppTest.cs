@@ -61,6 +61,22 @@ namespace SimData.Tests
 
         protected Page Page => Host.CurrentPage;
 
+        /// <summary>
+        /// From the home page, deletes these resources on their edit pages and returns home.
+        /// </summary>
+        protected void DeleteResources(params string[] names)
+        {
+            TapText("Manage Resources");
+            foreach (string name in names)
+            {
+                TapText(name);
+                TapImage("delete.png");
+                Host.Answer(true);
+                Host.Answer(true);
+            }
+            Host.Back();
+        }
+
         protected T View<T>(string name) where T : Element => Page.FindByName<T>(name);
 
         protected static IEnumerable<Element> Descendants(Element element) =>

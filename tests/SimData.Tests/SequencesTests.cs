@@ -146,15 +146,7 @@ namespace SimData.Tests
             Host.Back();
             Host.Back();
             Host.Back();
-            TapText("Manage Resources");
-            foreach (string resource in new[] { "Forklift", "Operator" })
-            {
-                TapText(resource);
-                TapImage("delete.png");
-                Host.Answer(true);
-                Host.Answer(true);
-            }
-            Host.Back();
+            DeleteResources("Forklift", "Operator");
             TapText("Edit Sequences");
             TapText("Line");
             Click("UpdateSequenceButton_Copy");

@@ -110,12 +110,7 @@ namespace SimData.Tests
         public void AStepWhoseResourceWasDeletedIsTimedWithoutIt()
         {
             Host.Back();
-            TapText("Manage Resources");
-            TapText("Operator");
-            TapImage("delete.png");
-            Host.Answer(true);
-            Host.Answer(true);
-            Host.Back();
+            DeleteResources("Operator");
             TapText("Single Sequence");
             Pick("Sequence_Picker", "Line");
 
