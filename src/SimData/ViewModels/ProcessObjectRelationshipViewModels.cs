@@ -76,19 +76,17 @@ namespace SimData.ViewModels
         /// </summary>
         public ObservableCollection<FenvanorObjectViewModel> GetRelatedObjects(int ProcessID)
         {
-            ObservableCollection<FenvanorObjectViewModel> FenvanorObjectViewModels = new ObservableCollection<FenvanorObjectViewModel>();
-            FenvanorObjectViewModels FenvanorObjectViewModels1 = new FenvanorObjectViewModels();
-            var FenvanorObjectViewModel = new FenvanorObjectViewModel();
+            ObservableCollection<FenvanorObjectViewModel> relatedObjects = new ObservableCollection<FenvanorObjectViewModel>();
+            FenvanorObjectViewModels objectsVM = new FenvanorObjectViewModels();
             // Replaces the exposed relationship collection with an empty one on every call; this
             // method never fills it.
             FenvanorProcessObjectRelationship = new ObservableCollection<ProcessObjectRelationshipViewModel>();
-            var ste = App.SimDataDB.Table<ProcessObjectRelationship>();
-            foreach (var _step in ste.Where(c => c.ProcessID == ProcessID))
+            var links = App.SimDataDB.Table<ProcessObjectRelationship>();
+            foreach (var link in links.Where(c => c.ProcessID == ProcessID))
             {
-                FenvanorObjectViewModel = FenvanorObjectViewModels1.FindObjectWithID(_step.ObjectID);
-                FenvanorObjectViewModels.Add(FenvanorObjectViewModel);
+                relatedObjects.Add(objectsVM.FindObjectWithID(link.ObjectID));
             }
-            return FenvanorObjectViewModels;
+            return relatedObjects;
         }
         /// <summary>
         /// Returns "Success" on insert; any exception is swallowed and reported as "Relationship not

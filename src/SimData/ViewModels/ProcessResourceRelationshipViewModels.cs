@@ -33,16 +33,14 @@ namespace SimData.ViewModels
         /// </summary>
         public ObservableCollection<FenvanorResourceViewModel> GetRelatedResources(int ProcessID)
         {
-            ObservableCollection<FenvanorResourceViewModel> FenvanorResourceViewModels = new ObservableCollection<FenvanorResourceViewModel>();
-            FenvanorResourceViewModels FenvanorResourceViewModels1 = new FenvanorResourceViewModels();
-            var FenvanorResourceViewModel = new FenvanorResourceViewModel();
-            var ste = App.SimDataDB.Table<ProcessResourceRelationship>();
-            foreach (var _step in ste.Where(c => c.ProcessID == ProcessID))
+            ObservableCollection<FenvanorResourceViewModel> relatedResources = new ObservableCollection<FenvanorResourceViewModel>();
+            FenvanorResourceViewModels resourcesVM = new FenvanorResourceViewModels();
+            var links = App.SimDataDB.Table<ProcessResourceRelationship>();
+            foreach (var link in links.Where(c => c.ProcessID == ProcessID))
             {
-                FenvanorResourceViewModel = FenvanorResourceViewModels1.FindResourceWithID(_step.ResourceID);
-                FenvanorResourceViewModels.Add(FenvanorResourceViewModel);
+                relatedResources.Add(resourcesVM.FindResourceWithID(link.ResourceID));
             }
-            return FenvanorResourceViewModels;
+            return relatedResources;
         }
         /// <summary>
         /// Returns "Success" on insert; any exception is swallowed and reported as "Relationship not
