@@ -143,13 +143,12 @@ namespace SimData.ViewModels
         #region methods
 
         /// <summary>
-        /// Single throws when no row, or more than one row, has this DataIndex; the parameter is a
-        /// data index despite its name.
+        /// Single throws when no row, or more than one row, has this DataIndex.
         /// </summary>
-        public FenvanorCollectedDataViewModel GetFenvanorCollectedData(int objectID)
+        public FenvanorCollectedDataViewModel GetFenvanorCollectedData(int dataIndex)
         {
             var theFenvanorCollectedData = new FenvanorCollectedDataViewModel();
-            FenvanorCollectedData data = App.SimDataDB.Table<FenvanorCollectedData>().Single(c => c.DataIndex == objectID);
+            FenvanorCollectedData data = App.SimDataDB.Table<FenvanorCollectedData>().Single(c => c.DataIndex == dataIndex);
 
             {
                 theFenvanorCollectedData.Id = data.DataIndex;

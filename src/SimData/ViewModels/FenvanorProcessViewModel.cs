@@ -68,11 +68,11 @@ namespace SimData.ViewModels
         /// <summary>
         /// Single throws when no process or several share the index; there is no catch here.
         /// </summary>
-        public FenvanorProcessViewModel GetFenvanorProcess(int objectID)
+        public FenvanorProcessViewModel GetFenvanorProcess(int processIndex)
         {
             var ObjForListView = new FenvanorProcessViewModel();
 
-            var Obj = App.SimDataDB.Table<FenvanorProcess>().Where(c => c.ProcessIndex == objectID).Single();
+            var Obj = App.SimDataDB.Table<FenvanorProcess>().Where(c => c.ProcessIndex == processIndex).Single();
 
             ObjForListView.Id = Obj.ProcessIndex;
             ObjForListView.Name = Obj.ProcessName;

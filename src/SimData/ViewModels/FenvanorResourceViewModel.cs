@@ -64,14 +64,14 @@ namespace SimData.ViewModels
         /// Returns null when no row matches, when more than one matches, or when the query throws,
         /// because every exception is swallowed.
         /// </summary>
-        public FenvanorResourceViewModel GetFenvanorResource(int objectID)
+        public FenvanorResourceViewModel GetFenvanorResource(int resourceID)
         {
             FenvanorResourceViewModel fenvanorResourceView = new FenvanorResourceViewModel();
             try
             {
                 // Single throws unless exactly one row has this id, so a missing id ends in the
                 // catch below.
-                var simObject = App.SimDataDB.Table<FenvanorResource>().Where(c => c.ResourceID == objectID).Single();
+                var simObject = App.SimDataDB.Table<FenvanorResource>().Where(c => c.ResourceID == resourceID).Single();
                 fenvanorResourceView.Id = simObject.ResourceID;
                 fenvanorResourceView.Name = simObject.ResourceName;
                 fenvanorResourceView.Description = simObject.Description;

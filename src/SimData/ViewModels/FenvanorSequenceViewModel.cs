@@ -107,13 +107,13 @@ namespace SimData.ViewModels
         /// Single throws when no row or more than one row has this ID; only Id and Name are copied
         /// into the result.
         /// </summary>
-        public FenvanorSequenceViewModel GetFenvanorSequence(int objectID)
+        public FenvanorSequenceViewModel GetFenvanorSequence(int sequenceID)
         {
            FenvanorSequenceViewModel returnsimcadsequence = new FenvanorSequenceViewModel();
 
 
             var table = App.SimDataDB.Table<FenvanorSequence>();
-            var aModel = table.Where(c => c.SequenceID == objectID).Single();
+            var aModel = table.Where(c => c.SequenceID == sequenceID).Single();
             returnsimcadsequence.Id = aModel.SequenceID;
             returnsimcadsequence.Name = aModel.SequenceName;
 

@@ -67,15 +67,14 @@ namespace SimData.ViewModels
         }
 
         /// <summary>
-        /// The objid parameter is matched against ResourceID. Only the first matching link is
-        /// deleted; an empty string means nothing was removed.
+        /// Only the first matching link is deleted; an empty string means nothing was removed.
         /// </summary>
-        public string DeleteRelationship(int objid, int procid)
+        public string DeleteRelationship(int resid, int procid)
         {
             App.bDataNeedsToBeSaved = true;
             string result = string.Empty;
             // Null when no link matches; then nothing is deleted.
-            var existingObject = App.SimDataDB.Table<ProcessResourceRelationship>().Where(c => c.ResourceID == objid && c.ProcessID == procid).FirstOrDefault();
+            var existingObject = App.SimDataDB.Table<ProcessResourceRelationship>().Where(c => c.ResourceID == resid && c.ProcessID == procid).FirstOrDefault();
             App.SimDataDB.RunInTransaction(() =>
             {
                 if (existingObject != null && App.SimDataDB.Delete(existingObject) > 0)
