@@ -85,10 +85,10 @@ namespace SimData.ViewModels
         /// Returns the ProcessName of the single process with this index and throws if there is
         /// none.
         /// </summary>
-        public string GetCustomerName(int ProcessIndex)
+        public string GetProcessName(int ProcessIndex)
         {
-            var AllProcesses = App.SimDataDB.Table<FenvanorProcess>().Where(c => c.ProcessIndex == ProcessIndex).Single();
-            return AllProcesses.ProcessName;
+            var process = App.SimDataDB.Table<FenvanorProcess>().Where(c => c.ProcessIndex == ProcessIndex).Single();
+            return process.ProcessName;
         }
 
         /// <summary>

@@ -87,7 +87,7 @@ namespace SimData.ViewModels
         /// <summary>
         /// Unlike GetFenvanorResource, a missing or duplicated id throws to the caller here.
         /// </summary>
-        public string GetCustomerName(int ResourceIndex)
+        public string GetResourceName(int ResourceIndex)
         {
             var simObject = App.SimDataDB.Table<FenvanorResource>().Where(c => c.ResourceID == ResourceIndex).Single();
             return simObject.ResourceName;

@@ -123,7 +123,7 @@ namespace SimData.ViewModels
         /// <summary>
         /// Returns the sequence name for the ID; Single throws when the ID is missing.
         /// </summary>
-        public string GetCustomerName(int SequenceIndex)
+        public string GetSequenceName(int SequenceIndex)
         {
             var table = App.SimDataDB.Table<FenvanorSequence>();
             var aModel = table.Where(c => c.SequenceID == SequenceIndex).Single();
