@@ -29,17 +29,17 @@ namespace SimData.ViewModels
             // Assigns the field directly, so no PropertyChanged is raised for the new collection;
             // the rows are added to it through the property getter.
             fenvanorResources = new ObservableCollection<FenvanorResourceViewModel>();
-            var tableQP = App.SimDataDB.Table<FenvanorResource>().OrderBy(c => c.ResourceName);
+            var query = App.SimDataDB.Table<FenvanorResource>().OrderBy(c => c.ResourceName);
 
-            foreach (var p in tableQP)
+            foreach (var p in query)
             {
-                FenvanorResourceViewModel tableqp = new FenvanorResourceViewModel()
+                FenvanorResourceViewModel resource = new FenvanorResourceViewModel()
                 {
                     Id = p.ResourceID,
                     Name = p.ResourceName,
                     Description = p.Description,
                 };
-                FenvanorResources.Add(tableqp);
+                FenvanorResources.Add(resource);
             }
 
             return FenvanorResources;

@@ -31,12 +31,12 @@ namespace SimData.ViewModels
             // possibly none.
             try
             {
-                var tableQP = App.SimDataDB.Table<FenvanorSequenceStep>().Where(c => c.SequenceID == ParentSequenceID).OrderBy(c => c.StepID);
+                var query = App.SimDataDB.Table<FenvanorSequenceStep>().Where(c => c.SequenceID == ParentSequenceID).OrderBy(c => c.StepID);
 
-                foreach (var p in tableQP)
+                foreach (var p in query)
                 {
                     // The view model Id takes StepID, so it identifies the step, not its sequence.
-                    FenvanorSequenceStepViewModel tableqp = new FenvanorSequenceStepViewModel()
+                    FenvanorSequenceStepViewModel step = new FenvanorSequenceStepViewModel()
                     {
                         Id = p.StepID,
                         Description = p.Description,
@@ -45,7 +45,7 @@ namespace SimData.ViewModels
                         ProcessID = p.ProcessID,
                         SequenceID = p.SequenceID
                     };
-                    FenvanorSequenceSteps.Add(tableqp);
+                    FenvanorSequenceSteps.Add(step);
                 }
             } catch
             {                
@@ -62,11 +62,11 @@ namespace SimData.ViewModels
             FenvanorSequenceSteps = new ObservableCollection<FenvanorSequenceStepViewModel>();
             try
             {
-                var tableQP = App.SimDataDB.Table<FenvanorSequenceStep>().OrderBy(c => c.StepID);
+                var query = App.SimDataDB.Table<FenvanorSequenceStep>().OrderBy(c => c.StepID);
 
-                foreach (var p in tableQP)
+                foreach (var p in query)
                 {
-                    FenvanorSequenceStepViewModel tableqp = new FenvanorSequenceStepViewModel()
+                    FenvanorSequenceStepViewModel step = new FenvanorSequenceStepViewModel()
                     {
                         Id = p.StepID,
                         Description = p.Description,
@@ -75,7 +75,7 @@ namespace SimData.ViewModels
                         ProcessID = p.ProcessID,
                         SequenceID = p.SequenceID
                     };
-                    FenvanorSequenceSteps.Add(tableqp);
+                    FenvanorSequenceSteps.Add(step);
                 }
             }
             catch
