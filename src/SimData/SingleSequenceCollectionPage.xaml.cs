@@ -189,39 +189,39 @@ namespace SimData
             }
 
             // Initialize the current sequence step.
-            FenvanorSequenceViewModel obj = sequencesDict[Sequence_Picker.Items[Sequence_Picker.SelectedIndex]];
-            if (obj != null)
+            FenvanorSequenceViewModel selectedSequence = sequencesDict[Sequence_Picker.Items[Sequence_Picker.SelectedIndex]];
+            if (selectedSequence != null)
             {
-                simcadcollecteddata.SequenceID = obj.Id;
+                simcadcollecteddata.SequenceID = selectedSequence.Id;
             }
-            FenvanorObjectViewModel obj3 = null;
+            FenvanorObjectViewModel selectedObject = null;
             // An empty picker selection leaves the matching ID on the record at its default value.
             if (CurrentObject_Picker.SelectedIndex > -1)
             {
-                obj3 = sequenceObjectsDict[CurrentObject_Picker.Items[CurrentObject_Picker.SelectedIndex]];
+                selectedObject = sequenceObjectsDict[CurrentObject_Picker.Items[CurrentObject_Picker.SelectedIndex]];
             }
-            if (obj3 != null)
+            if (selectedObject != null)
             {
-                simcadcollecteddata.ObjectID = obj3.Id;
+                simcadcollecteddata.ObjectID = selectedObject.Id;
             }
 
-            FenvanorResourceViewModel obj4 = null;
+            FenvanorResourceViewModel selectedResource = null;
             if (CurrentResource_Picker.SelectedIndex > -1)
             {
-                obj4 = sequenceResourcesDict[CurrentResource_Picker.Items[CurrentResource_Picker.SelectedIndex]];
+                selectedResource = sequenceResourcesDict[CurrentResource_Picker.Items[CurrentResource_Picker.SelectedIndex]];
             }
-            if (obj4 != null)
+            if (selectedResource != null)
             {
-                simcadcollecteddata.ResourceID = obj4.Id;
+                simcadcollecteddata.ResourceID = selectedResource.Id;
             }
-            FenvanorProcessViewModel obj5 = null;
+            FenvanorProcessViewModel selectedProcess = null;
             if (CurrentProcess_Picker.SelectedIndex > -1)
             {
-                obj5 = sequenceProcessesDict[CurrentProcess_Picker.Items[CurrentProcess_Picker.SelectedIndex]];
+                selectedProcess = sequenceProcessesDict[CurrentProcess_Picker.Items[CurrentProcess_Picker.SelectedIndex]];
             }
-            if (obj5 != null)
+            if (selectedProcess != null)
             {
-                simcadcollecteddata.ProcessID = obj5.Id;
+                simcadcollecteddata.ProcessID = selectedProcess.Id;
             }
             simcadcollecteddata.Comments = CommentEntry.Text;
             simcadcollecteddata.StartTime = StartTimeCapt;
