@@ -39,17 +39,17 @@ namespace SimData
 		/// Null means a new process. Anything else must be a FenvanorProcessViewModel, or the cast
 		/// throws InvalidCastException.
 		/// </summary>
-		public EditProcessPropertiesPage(object fenvanorObj)
+		public EditProcessPropertiesPage(object fenvanorProcess)
 		{
 			InitializeComponent();
-			if (fenvanorObj == null)
+			if (fenvanorProcess == null)
 			{
 				MyFenvanorProcess = new FenvanorProcessViewModel();
 				HideOrShowRelatedViews(false);
 			}
 			else
 			{
-				MyFenvanorProcess = (FenvanorProcessViewModel)fenvanorObj;
+				MyFenvanorProcess = (FenvanorProcessViewModel)fenvanorProcess;
 				ProcessNamePanel.Text = MyFenvanorProcess.Name;
 				ProcessDescriptionPanel.Text = MyFenvanorProcess.Description;
 				HideOrShowRelatedViews(true);

@@ -20,17 +20,17 @@ namespace SimData
 			DeleteSelectedResource.IsVisible = false;
 		}
 
-		public EditResourcePropertiesPage(object fenvanorObject)
+		public EditResourcePropertiesPage(object fenvanorResource)
 		{
 			InitializeComponent();
-			if (fenvanorObject == null)
+			if (fenvanorResource == null)
 			{
 				MyFenvanorResource = new FenvanorResourceViewModel();
 				DeleteSelectedResource.IsVisible = false;
 			}
 			else
 			{
-				MyFenvanorResource = (FenvanorResourceViewModel)fenvanorObject;
+				MyFenvanorResource = (FenvanorResourceViewModel)fenvanorResource;
 				ResourceNamePanel.Text = MyFenvanorResource.Name;
 				ResourceDescriptionPanel.Text = MyFenvanorResource.Description;
 				DeleteSelectedResource.IsVisible = true;

@@ -25,7 +25,7 @@ namespace SimData
 
 
         public EditSequenceDetailPage(
-            object fenvanorObj)
+            object fenvanorSequence)
         {
             InitializeComponent();
 
@@ -33,13 +33,13 @@ namespace SimData
 
             // A null argument starts a new, empty sequence; any other object must be a
             // FenvanorSequenceViewModel, or the cast throws InvalidCastException.
-            if (fenvanorObj == null)
+            if (fenvanorSequence == null)
             {
                 MyFenvanorSequence = new FenvanorSequenceViewModel();
             }
             else
             {
-                MyFenvanorSequence = (FenvanorSequenceViewModel)fenvanorObj;
+                MyFenvanorSequence = (FenvanorSequenceViewModel)fenvanorSequence;
             }
 
             ResourcesVM = new FenvanorResourceViewModels();

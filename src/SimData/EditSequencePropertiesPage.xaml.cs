@@ -23,7 +23,7 @@ namespace SimData
             InitializeComponent();
         }
 
-        public EditSequencePropertiesPage(object fenvanorObject) {
+        public EditSequencePropertiesPage(object fenvanorSequence) {
             InitializeComponent();
 
             FenvanorObjectsVM = new FenvanorObjectViewModels();
@@ -36,7 +36,7 @@ namespace SimData
             // needs the items already filled.
             initDictionaries();
 
-            if (fenvanorObject == null)
+            if (fenvanorSequence == null)
             {
                 MyFenvanorSequence = new FenvanorSequenceViewModel();
                 // A new sequence has nothing stored yet, so deleting it or opening its steps is
@@ -45,7 +45,7 @@ namespace SimData
                 UpdateSequenceButton_Copy.IsEnabled = false;
                 return;
             } else {
-                MyFenvanorSequence = (FenvanorSequenceViewModel)fenvanorObject;
+                MyFenvanorSequence = (FenvanorSequenceViewModel)fenvanorSequence;
                 SequenceNamePanel.Text = MyFenvanorSequence.Name;
                 SequenceDescriptionPanel.Text = MyFenvanorSequence.Description;
                 // IndexOf gives -1 when the stored resource's name is not among the items, or the
