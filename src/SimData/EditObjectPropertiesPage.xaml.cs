@@ -10,7 +10,6 @@ namespace SimData
     public partial class EditObjectPropertiesPage : ContentPage
     {
         private FenvanorObjectViewModel MyFenvanorObject;
-        private FenvanorProcessViewModel MyFenvanorProcess = new FenvanorProcessViewModel();
         ProcessObjectRelationshipViewModels objrelVM = new ProcessObjectRelationshipViewModels();
         Dictionary<string, int> objectIDs;
         public EditObjectPropertiesPage()
@@ -108,7 +107,6 @@ namespace SimData
 
         public async void OnDeleteObject(object sender, EventArgs e)
         {
-            var currentProcessId = MyFenvanorProcess.Id;
             bool deleteObject = await DisplayAlert("Delete",
                 "Delete" + MyFenvanorObject.Name, "Yes", "No");
             if (deleteObject == true)

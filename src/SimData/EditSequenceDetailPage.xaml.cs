@@ -322,8 +322,7 @@ namespace SimData
 
 		// Deletion only happens when a tile has been tapped. The list is refreshed either way.
 		if(stepTableClickedItem != null){
-			int deletionid = stepTableClickedItem.itemID;
-		    sequencestep.DeleteFenvanorSequenceStep(deletionid);
+		    sequencestep.DeleteFenvanorSequenceStep(stepTableClickedItem.itemID);
 		    stepTableClickedItem = null;
 		}
 

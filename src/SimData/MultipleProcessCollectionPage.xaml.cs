@@ -127,8 +127,6 @@ namespace SimData
             bool answer = await DisplayAlert("Delete", "Delete " + CurrentObject.ProcessName + "?", "Yes", "Cancel");
             if (answer)
             {
-                FenvanorCollectedDataViewModel CurrentData = new FenvanorCollectedDataViewModel();
-
                 // Shifts every later ListID down by one so ListID keeps matching the index after
                 // the removal. Example: deleting ListID 1 from IDs 0,1,2,3 leaves 0,2,3 renumbered
                 // to 0,1,2.
@@ -313,8 +311,6 @@ namespace SimData
         {
             string ret = String.Empty;
 
-            FenvanorCollectedDataViewModel CurrentData = new FenvanorCollectedDataViewModel();
-
             // Clears both lists together so the index match between data and display stays true.
             ProcessesGrid.Clear();
   
@@ -333,8 +329,6 @@ namespace SimData
 
             if (answer)
             {
-                FenvanorCollectedDataViewModel CurrentData = new FenvanorCollectedDataViewModel();
-
                 // Both lists are emptied together to keep their index match.
                 ProcessesGrid.Clear();
 
@@ -652,7 +646,6 @@ namespace SimData
 
             //Variables
             MultiProcessListView CurrentList = null;
-            FenvanorCollectedDataViewModel CurrentData = new FenvanorCollectedDataViewModel();
 
             // The tile's StyleId holds the ListID used to find its entry.
             CurrentList = ProcessesGridVM.First(obj => obj.ListID == int.Parse(((Grid)sender).StyleId));

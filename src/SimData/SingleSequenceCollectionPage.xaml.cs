@@ -229,8 +229,7 @@ namespace SimData
             // Duration is stored as float seconds, so a step from 10:00:00 to 10:01:30 is saved as
             // 90.0.
             TimeSpan diff = EndTimeCapt - StartTimeCapt;
-            float duration = (float)diff.TotalSeconds;
-            simcadcollecteddata.Duration = duration;
+            simcadcollecteddata.Duration = (float)diff.TotalSeconds;
 
             // Save fenvanor collected data.
             simcadcollecteddata.SaveFenvanorCollectedData(simcadcollecteddata);

@@ -76,8 +76,7 @@ namespace SimData
                     return cell;
                 })
             };
-            ScrollView scrollview = reportsScrollView;
-            scrollview.Content = listview;
+            reportsScrollView.Content = listview;
         }
 
         /// <summary>

@@ -53,14 +53,12 @@ namespace SimData.ViewModels
             {
                 if (item.ObjectID == ObjectIdToFind)
                 {
-                    var temp = new FenvanorObjectViewModel()
+                    return new FenvanorObjectViewModel()
                     {
                         Id = item.ObjectID,
                         Name = item.ObjectName,
                         Description = item.Description
                     };
-
-                    return temp;
                 }
             }
             return null;
