@@ -474,7 +474,6 @@ namespace SimData
                 if (i == 0)
                 {
                     //Add Process Entries to Grid
-                    MultiListView = new MultiProcessListView();
                     String process_name = ProcessVM.FindProcessWithID(DataSaved.ProcessID).Name;
                     // Names longer than 16 characters are cut to their first 15. Example: a 20
                     // character name becomes 15 characters; one of exactly 16 is kept whole.

@@ -372,7 +372,7 @@ namespace SimData
                             ObjectName = FenvanorObjectsVM.FindObjectWithID(data.ObjectID).Name,
                             ResourceName = ResourcesVM.FindResourceWithID(data.ResourceID).Name,
                             Description = data.Comments,
-                            SequenceName = SequenceVM.GetSequenceWithID((data.SequenceID)).Name,
+                            SequenceName = SequenceVM.GetSequenceWithID(data.SequenceID).Name,
                             StartTime = data.StartTime,
                             EndTime = data.EndTime
                         };
