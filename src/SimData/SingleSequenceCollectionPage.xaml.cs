@@ -113,26 +113,29 @@ namespace SimData
             foreach (var seqstep in SequenceSteps)
             {
                 listviewmodel = new SequenceStepListViewModel();
+                FenvanorProcessViewModel process = ProcessVM.FindProcessWithID(seqstep.ProcessID);
+                FenvanorResourceViewModel resource = ResourceVM.FindResourceWithID(seqstep.PrimaryResourceID);
+                FenvanorObjectViewModel fenvanorObject = ObjectVM.FindObjectWithID(seqstep.PrimaryObjectID);
 
-                listviewmodel.ProcessName = ProcessVM.FindProcessWithID(seqstep.ProcessID)?.Name;
-                listviewmodel.ResourceName = ResourceVM.FindResourceWithID(seqstep.PrimaryResourceID)?.Name;
-                listviewmodel.ObjectName = ObjectVM.FindObjectWithID(seqstep.PrimaryObjectID)?.Name;
+                listviewmodel.ProcessName = process?.Name;
+                listviewmodel.ResourceName = resource?.Name;
+                listviewmodel.ObjectName = fenvanorObject?.Name;
 
                 // Only distinct processes, objects and resources are added, keeping the picker
                 // lists and their name-keyed dictionaries free of repeats.
-                if (ProcessVM.FindProcessWithID(seqstep.ProcessID) != null && !SequenceProcesses.Contains(ProcessVM.FindProcessWithID(seqstep.ProcessID)))
+                if (process != null && !SequenceProcesses.Contains(process))
                 {
-                    SequenceProcesses.Add(ProcessVM.FindProcessWithID(seqstep.ProcessID));
+                    SequenceProcesses.Add(process);
                 }
 
-                if (ObjectVM.FindObjectWithID(seqstep.PrimaryObjectID) != null && !SequenceObjects.Contains(ObjectVM.FindObjectWithID(seqstep.PrimaryObjectID)))
+                if (fenvanorObject != null && !SequenceObjects.Contains(fenvanorObject))
                 {
-                    SequenceObjects.Add(ObjectVM.FindObjectWithID(seqstep.PrimaryObjectID));
+                    SequenceObjects.Add(fenvanorObject);
                 }
 
-                if (ResourceVM.FindResourceWithID(seqstep.PrimaryResourceID) != null && !SequenceResources.Contains(ResourceVM.FindResourceWithID(seqstep.PrimaryResourceID)))
+                if (resource != null && !SequenceResources.Contains(resource))
                 {
-                    SequenceResources.Add(ResourceVM.FindResourceWithID(seqstep.PrimaryResourceID));
+                    SequenceResources.Add(resource);
                 }
 
                 ListViewCollection.Add(listviewmodel);
